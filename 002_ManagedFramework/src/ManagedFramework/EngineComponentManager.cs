@@ -1,0 +1,75 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using ManagedBase;
+using CSharpFramework;
+using CSharpFramework.Scene;
+using CSharpFramework.Actions;
+using CSharpFramework.Serialization;
+using CSharpFramework.View;
+using CSharpFramework.Controls;
+using CSharpFramework.AssetManagement;
+using CSharpFramework.PropertyEditors;
+using CSharpFramework.Shapes;
+using CSharpFramework.Math;
+using CSharpFramework.Dialogs;
+using CSharpFramework.Docking;
+using CSharpFramework.Commands;
+using System.Collections.Specialized;
+using CSharpFramework.DynamicProperties;
+
+namespace ManagedFramework
+{
+	public partial class EngineComponentManager : IShapeComponentManager
+	{
+		public EngineComponentManager()
+		{
+		}
+
+		public override void Activate([MarshalAs(UnmanagedType.U1)] bool bStatus)
+		{
+			base.Activate(bStatus);
+		}
+
+		/// <summary>
+		/// Must only be called before a native component exists, as the assert states. If native
+		/// creation returns null, NativePtr stays unset and no properties are pushed.
+		/// </summary>
+		public unsafe override void CreateNativeComponent(ShapeComponent component)
+		{
+			IVObjectComponent* pNativeComponent;
+			System.IntPtr nativePtr;
+
+			System.Diagnostics.Debug.Assert((IVObjectComponent*)((void*)component.NativePtr) == null);
+			pNativeComponent = CreateNativeComponent(component.CollectionType.UniqueName);
+			if (pNativeComponent != null)
+			{
+				byte* str;
+				
+				nativePtr = (IntPtr)((void*)pNativeComponent);
+				component.NativePtr = nativePtr;
+				// An existing IDString is kept. Only a null one is filled from the native
+				// component's id at offset 68.
+				if (component.IDString == null)
+				{
+					str = Module1.ahw(*(int*)((nint)pNativeComponent + 68));
+					component.IDString = new string((sbyte*)str);
+				}
+				
+				// Properties are pushed only after NativePtr is set, because the push goes through
+				// that pointer.
+				SetNativeComponentProperty(component, null);
+			}
+		}
+
+		public unsafe override PropertyFlags_e GetComponentPropertyFlags(ShapeComponent component, DynamicProperty prop)
+		{
+			return ConversionUtils.GetPropertyFlags(prop, (VTypedObject*)(IVObjectComponent*)((void*)component.NativePtr));
+		}
+
+		public unsafe override void GetComponentStandardValues(ShapeComponent component, string key, System.Collections.Specialized.StringCollection list)
+		{
+			ConversionUtils.RetrieveStandardValues((VisTypedEngineObject_cl*)((void*)component.NativePtr), key, list);
+		}
+	}
+}
