@@ -108,6 +108,11 @@ namespace ManagedBase
         public unsafe void SetRCS(VisUIDC.IVRevisionControlSystem* pRCS) { m_pRCS = pRCS; }
         public unsafe VisUIDC.IVRevisionControlSystem* GetRCS() { return m_pRCS; }
 
+        /// <summary>
+        /// Hands the native RCS object to the engine as the active one.
+        /// </summary>
+        protected static unsafe void SetInstance(IVRevisionControlSystem* pRCS) { IVRevisionControlSystem.ActiveInstance = pRCS; }
+
         #region RCS Functions
         public virtual void SetProjectFile(string ProjectFile) { }
         #endregion

@@ -17,6 +17,39 @@ namespace ManagedBase
         {
             return LoadAlphaMap(filename, -1);
         }
+
+        /// <summary>
+        /// Loads the file with its size and pixel format in info. A missing or unreadable file
+        /// throws as Image.FromFile does.
+        /// </summary>
+        public static Image LoadImage(string filename, out string info, int iReserved)
+        {
+            Image image = Image.FromFile(filename);
+            info = image.Width + "x" + image.Height + ", " + image.PixelFormat;
+            return image;
+        }
+
+        /// <summary>
+        /// The image as one grey channel: its alpha where it has one, else its brightness.
+        /// </summary>
+        public static Image LoadAlphaMap(string filename, int iReserved)
+        {
+            using (Bitmap source = new Bitmap(filename))
+            {
+                bool bHasAlpha = Image.IsAlphaPixelFormat(source.PixelFormat);
+                Bitmap alphaMap = new Bitmap(source.Width, source.Height);
+                for (int y = 0; y < source.Height; y++)
+                {
+                    for (int x = 0; x < source.Width; x++)
+                    {
+                        Color c = source.GetPixel(x, y);
+                        int v = bHasAlpha ? c.A : (int)(c.GetBrightness() * 255.0f + 0.5f);
+                        alphaMap.SetPixel(x, y, Color.FromArgb(v, v, v));
+                    }
+                }
+                return alphaMap;
+            }
+        }
     }
 
     public class DDSSaver
