@@ -91,4 +91,13 @@ namespace ManagedBase
         Force_PreBasePass  = 1,
         Force_PostBasePass = 2,
     }
+    /// <summary>
+    /// How a surface is lit; stored in the native surface as one byte.
+    /// </summary>
+    public enum LightingMethod_e
+    {
+        FullBright   = 0,
+        Lightmapping = 1,
+        Dynamic      = 2,
+    }
 };

@@ -40,4 +40,17 @@ public static unsafe class NativeHeap
     {
         return (T*)Alloc(sizeof(T));
     }
+
+    /// <summary>
+    /// A zero-terminated ASCII copy of the string, or null for null.
+    /// </summary>
+    public static sbyte* NewString(string s)
+    {
+        if (s == null)
+            return null;
+        byte[] bytes = System.Text.Encoding.ASCII.GetBytes(s);
+        sbyte* p = (sbyte*)Alloc(bytes.Length + 1);
+        Marshal.Copy(bytes, 0, (IntPtr)p, bytes.Length);
+        return p;
+    }
 }

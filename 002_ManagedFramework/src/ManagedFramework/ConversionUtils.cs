@@ -4,14 +4,11 @@ using System.Runtime.InteropServices;
 using CSharpFramework;
 using CSharpFramework.Serialization;
 using CSharpFramework.Scene;
-using CSharpFramework.Color;
 using CSharpFramework.Math;
 using CSharpFramework.AssetManagement;
 using ManagedBase;
 using CSharpFramework.DynamicProperties;
-using CSharpFramework.Actions;
 using CSharpFramework.Shapes;
-using CSharpFramework.CustomShapes.VObjectComponentType;
 
 using ManagedFramework;
 
@@ -273,6 +270,221 @@ namespace ManagedFramework
 						ConversionUtils.SetObjectVariable(pObject, prop.PropertyType.Name, SerializationHelper.GetEngineStringFromObject(prop.Value));
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// Loads the config's shader library and compiles its effect with the config's parameters
+		/// and the flags; null when the config names no library or effect.
+		/// </summary>
+		public unsafe static VCompiledEffect* GetShaderEffect(ShaderEffectConfig pFXConfig, int iFlags)
+		{
+			if (object.ReferenceEquals(pFXConfig, null) || string.IsNullOrEmpty(pFXConfig.ShaderLibFilename) || string.IsNullOrEmpty(pFXConfig.EffectName))
+			{
+				return null;
+			}
+			VShaderEffectLib* pLib = VShaderEffectLib.Load(pFXConfig.ShaderLibFilename);
+			return pLib->GetEffect(pFXConfig.EffectName)->CompileEffect(pFXConfig.EffectParameter, iFlags);
+		}
+
+		/// <summary>
+		/// Describes the effect in the config; the effect's own resource and library stand in for
+		/// those not given.
+		/// </summary>
+		public unsafe static void UpdateShaderEffectConfig(VShaderEffectLib* pLib, VShaderEffectResource* pResource, VCompiledEffect* pSourceFX, ShaderEffectConfig pConfig)
+		{
+			if (pResource == null)
+			{
+				pResource = pSourceFX->m_pSourceEffect;
+			}
+			if (pLib == null && pResource != null)
+			{
+				pLib = pResource->m_pOwnerLib;
+			}
+			pConfig.ShaderLibFilename = pLib != null ? new string(pLib->m_szFilename) : null;
+			pConfig.EffectName = pResource != null ? new string(pResource->m_szName) : null;
+			pConfig.EffectParameter = new string(pSourceFX->m_szParamString);
+		}
+
+		/// <summary>
+		/// The editor hints are a list separated by semicolons; each one is added to the property.
+		/// </summary>
+		public unsafe static void ParseEditorHintString(DynamicPropertyType pProp, byte* szEditorHints)
+		{
+			if (szEditorHints == null)
+			{
+				return;
+			}
+			foreach (string hint in new string((sbyte*)szEditorHints).Split(';'))
+			{
+				if (hint.Trim().Length > 0)
+				{
+					pProp.AddEditorHint(hint.Trim());
+				}
+			}
+		}
+
+		/// <summary>
+		/// The engine's variable types that have a managed equivalent; 3 (enum) is built apart and
+		/// 9 and 11 are bitmap and texture file names.
+		/// </summary>
+		public static Type ConvertType(int eType)
+		{
+			switch (eType)
+			{
+				case 1: return typeof(int);
+				case 2: return typeof(float);
+				case 4: return typeof(bool);
+				case 5: case 9: case 10: case 11: return typeof(string);
+				case 6: return typeof(Vector3F);
+				case 7: return typeof(System.Drawing.Color);
+				default: return null;
+			}
+		}
+
+		static System.Reflection.Emit.ModuleBuilder s_EnumModule;
+
+		/// <summary>
+		/// A property whose type is an enum made from the variable's comma-separated values, in
+		/// their order.
+		/// </summary>
+		public unsafe static DynamicPropertyType CreateEngineEnumType(VisVariable_cl* pNativeVar)
+		{
+			string name = new string((sbyte*)pNativeVar);
+			if (s_EnumModule == null)
+			{
+				s_EnumModule = AppDomain.CurrentDomain.DefineDynamicAssembly(new System.Reflection.AssemblyName("EngineEnums"), System.Reflection.Emit.AssemblyBuilderAccess.Run).DefineDynamicModule("EngineEnums");
+			}
+			System.Reflection.Emit.EnumBuilder builder = s_EnumModule.DefineEnum("EngineEnum" + s_EnumModule.GetTypes().Length + "_" + name, System.Reflection.TypeAttributes.Public, typeof(int));
+			string[] values = new string((sbyte*)pNativeVar->m_szEnumValues).Split(',');
+			for (int i = 0; i < values.Length; i++)
+			{
+				builder.DefineLiteral(values[i].Trim(), i);
+			}
+			Type enumType = builder.CreateType();
+			string sDefault = new string((sbyte*)pNativeVar->m_szDefaultValue);
+			object defaultValue = sDefault.Length > 0 ? Enum.Parse(enumType, sDefault) : Enum.ToObject(enumType, 0);
+			return new DynamicPropertyType(name, enumType, defaultValue, new string((sbyte*)pNativeVar->m_szDescription));
+		}
+
+		/// <summary>
+		/// The same as AddTypeSpecificAttributes, with the editor hints as a 32-bit pointer.
+		/// </summary>
+		public unsafe static void AddTypeSpecificAttributesOLD(int eType, DynamicPropertyType pProp, int hints, int szEditorHints)
+		{
+			ConversionUtils.AddTypeSpecificAttributes(eType, pProp, hints, (byte*)szEditorHints);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe static bool SetObjectVariable(VisTypedEngineObject_cl* pObject, string name, string value)
+		{
+			return pObject->SetVariable(name, value);
+		}
+
+		/// <summary>
+		/// A property that the native object has no variable for is hidden.
+		/// </summary>
+		public unsafe static PropertyFlags_e GetPropertyFlags(DynamicProperty prop, VTypedObject* pObject)
+		{
+			if (pObject == null || object.ReferenceEquals(prop, null))
+			{
+				return PropertyFlags_e.None;
+			}
+			return ((VisTypedEngineObject_cl*)pObject)->GetVariable(prop.PropertyType.Name) == null ? PropertyFlags_e.Hidden : PropertyFlags_e.None;
+		}
+
+		/// <summary>
+		/// The values an enum variable of the native object can take.
+		/// </summary>
+		public unsafe static void RetrieveStandardValues(VisTypedEngineObject_cl* pObject, string key, System.Collections.Specialized.StringCollection list)
+		{
+			VisVariable_cl* pVar = pObject != null ? pObject->GetVariable(key) : null;
+			if (pVar == null || pVar->m_szEnumValues == 0)
+			{
+				return;
+			}
+			foreach (string value in new string((sbyte*)pVar->m_szEnumValues).Split(','))
+			{
+				list.Add(value.Trim());
+			}
+		}
+
+		public unsafe static void MatchupTriggerSourceLinks(Shape3D pOwner, LinkCollection pCollection, VObjectComponentCollection* pComponents, [MarshalAs(UnmanagedType.U1)] bool bAddMissing)
+		{
+			ConversionUtils.MatchupTriggerLinks(pOwner, pCollection, pComponents, bAddMissing, true);
+		}
+
+		public unsafe static void MatchupTriggerTargetLinks(Shape3D pOwner, LinkCollection pCollection, VObjectComponentCollection* pComponents, [MarshalAs(UnmanagedType.U1)] bool bAddMissing)
+		{
+			ConversionUtils.MatchupTriggerLinks(pOwner, pCollection, pComponents, bAddMissing, false);
+		}
+
+		/// <summary>
+		/// Each native trigger source (or target) component is a link named by its component ID;
+		/// one the collection does not hold yet is added when asked.
+		/// </summary>
+		unsafe static void MatchupTriggerLinks(Shape3D pOwner, LinkCollection pCollection, VObjectComponentCollection* pComponents, bool bAddMissing, bool bSource)
+		{
+			string componentType = bSource ? "VisTriggerSourceComponent_cl" : "VisTriggerTargetComponent_cl";
+			for (int i = 0; i < pComponents->Count; i++)
+			{
+				IVObjectComponent* pComponent = pComponents->GetAt(i);
+				if (((VisTypedEngineObject_cl*)pComponent)->TypeName != componentType)
+				{
+					continue;
+				}
+				string id = new string((sbyte*)Module1.ahw(pComponent->m_iComponentID));
+				if (bAddMissing && !pCollection.Exists(link => link.PrimaryStringId == id))
+				{
+					pCollection.Add(bSource ? (ShapeLink)new LinkSource(pOwner, id) : new LinkTarget(pOwner, id));
+				}
+			}
+		}
+
+		/// <summary>
+		/// The component's native half is created if it has none yet; null when the engine does
+		/// not know its type.
+		/// </summary>
+		unsafe static IVObjectComponent* GetOrCreateNativeComponent(ShapeComponent component)
+		{
+			if (component.NativePtr == IntPtr.Zero)
+			{
+				EditorManager.ShapeComponentManager.CreateNativeComponent(component);
+			}
+			return (IVObjectComponent*)((void*)component.NativePtr);
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public unsafe static bool CanAttachComponent(VisTypedEngineObject_cl* pObject, ShapeComponent component, ref string sError)
+		{
+			if (pObject == null)
+			{
+				sError = "There is no engine object to attach the component to";
+				return false;
+			}
+			IVObjectComponent* pComponent = ConversionUtils.GetOrCreateNativeComponent(component);
+			if (pComponent == null)
+			{
+				sError = "The engine does not know the component type '" + component.CollectionType.UniqueName + "'";
+				return false;
+			}
+			return pComponent->CanAttachToObject(pObject, out sError);
+		}
+
+		public unsafe static void OnAttachComponent(VisTypedEngineObject_cl* pObject, ShapeComponent component)
+		{
+			IVObjectComponent* pComponent = pObject != null ? ConversionUtils.GetOrCreateNativeComponent(component) : null;
+			if (pComponent != null)
+			{
+				pObject->AddComponent(pComponent);
+			}
+		}
+
+		public unsafe static void OnRemoveComponent(VisTypedEngineObject_cl* pObject, ShapeComponent component)
+		{
+			if (pObject != null && component.NativePtr != IntPtr.Zero)
+			{
+				pObject->RemoveComponent((IVObjectComponent*)((void*)component.NativePtr));
 			}
 		}
 	}

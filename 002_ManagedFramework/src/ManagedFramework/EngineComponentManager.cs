@@ -4,17 +4,10 @@ using System.Windows.Forms;
 using ManagedBase;
 using CSharpFramework;
 using CSharpFramework.Scene;
-using CSharpFramework.Actions;
 using CSharpFramework.Serialization;
-using CSharpFramework.View;
-using CSharpFramework.Controls;
 using CSharpFramework.AssetManagement;
-using CSharpFramework.PropertyEditors;
 using CSharpFramework.Shapes;
 using CSharpFramework.Math;
-using CSharpFramework.Dialogs;
-using CSharpFramework.Docking;
-using CSharpFramework.Commands;
 using System.Collections.Specialized;
 using CSharpFramework.DynamicProperties;
 
@@ -70,6 +63,26 @@ namespace ManagedFramework
 		public unsafe override void GetComponentStandardValues(ShapeComponent component, string key, System.Collections.Specialized.StringCollection list)
 		{
 			ConversionUtils.RetrieveStandardValues((VisTypedEngineObject_cl*)((void*)component.NativePtr), key, list);
+		}
+
+		/// <summary>
+		/// The engine creates a component of that type; null for a type it does not know.
+		/// </summary>
+		public unsafe IVObjectComponent* CreateNativeComponent(string typeName)
+		{
+			return IVObjectComponent.Create(typeName);
+		}
+
+		/// <summary>
+		/// Writes one property of the component to its native component, or all of them for null.
+		/// </summary>
+		public unsafe void SetNativeComponentProperty(ShapeComponent component, DynamicProperty prop)
+		{
+			VisTypedEngineObject_cl* pNative = (VisTypedEngineObject_cl*)((void*)component.NativePtr);
+			if (object.ReferenceEquals(prop, null))
+				ConversionUtils.SetObjectVariables(pNative, component);
+			else
+				ConversionUtils.SetObjectVariable(pNative, prop);
 		}
 	}
 }

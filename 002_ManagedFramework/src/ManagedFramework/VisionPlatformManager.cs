@@ -78,5 +78,33 @@ namespace ManagedFramework
              return true;
             return false;
         }
+
+        /// <summary>
+        /// Creates the remote device on first use and connects it.
+        /// </summary>
+        public unsafe bool EnsureConnected()
+        {
+            if (m_pPlatformInstance == null)
+                m_pPlatformInstance = vPlatformStubBase.Create();
+            return m_pPlatformInstance->m_bConnected || m_pPlatformInstance->Connect();
+        }
+
+        /// <summary>
+        /// Loads the scene on the remote device and keeps it as the one to restart.
+        /// </summary>
+        public unsafe bool LoadScene(string dir, string name)
+        {
+            if (!EnsureConnected() || !m_pPlatformInstance->LoadScene(dir, name))
+                return false;
+            m_szCurrentRemoteAppDir = dir;
+            m_szCurrentRemoteAppName = name;
+            return true;
+        }
+
+        public unsafe void SetCamera(Vector3F pos, Vector3F angles)
+        {
+            if (EnsureConnected())
+                m_pPlatformInstance->SetCamera(pos.X, pos.Y, pos.Z, angles.X, angles.Y, angles.Z);
+        }
     }
 }

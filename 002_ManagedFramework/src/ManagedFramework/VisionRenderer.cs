@@ -103,5 +103,28 @@ namespace ManagedFramework
 
             return true;
         }
+
+        /// <summary>
+        /// One native zone per visibility zone shape, kept in m_pspTempZones and set on the shape.
+        /// </summary>
+        private unsafe void BuildNativeZones()
+        {
+            m_pspTempZones = (VisZone_cl**)NativeHeap.Alloc(VisibilityZones.Count * sizeof(VisZone_cl*));
+            for (int i = 0; i < VisibilityZones.Count; i++)
+            {
+                VisZone_cl* pZone = NativeHeap.New<VisZone_cl>();
+                pZone->m_iIndex = i;
+                m_pspTempZones[i] = pZone;
+                ((VisibilityZoneShape)VisibilityZones[i]).NativeZonePointer = new IntPtr(pZone);
+            }
+        }
+
+        /// <summary>
+        /// The engine holds the zones now, so the temporary list is dropped.
+        /// </summary>
+        private unsafe void FinishVisibility()
+        {
+            m_pspTempZones = null;
+        }
     }
 }

@@ -4,9 +4,11 @@ using ManagedBase;
 using VisUIDC;
 using Xunit;
 
+// The tests share the editor's and the engine's static state, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Editor.Tests.ManagedBaseTests
 {
-    [Collection("engine")]
     public unsafe class RCSTests
     {
         class RecordingProvider : IRCSProvider
