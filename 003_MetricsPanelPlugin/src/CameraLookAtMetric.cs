@@ -9,9 +9,7 @@ using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using System.Windows.Forms;
-using CSharpFramework.Actions;
 using CSharpFramework.Math;
-using CSharpFramework.View;
 using Vector3F = CSharpFramework.Math.Vector3F;
 
 namespace MetricsPanelPlugin

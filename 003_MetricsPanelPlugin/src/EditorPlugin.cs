@@ -62,6 +62,7 @@ namespace MetricsPanelPlugin {
 
 		// called when the plugin is loaded
 		public override bool InitPluginModule() {
+			MetricSettingsXmlFile = XDocument.Load(Path.Combine(Path.GetDirectoryName(new Uri(typeof(EditorPlugin).Assembly.CodeBase).LocalPath), "MetricSettings.xml"));
 			mPanel = new MetricsPanel(EditorManager.ApplicationLayout.DockingArea);
 
 			mPanel.Enabled = false;
@@ -160,9 +161,8 @@ namespace MetricsPanelPlugin {
 			MemoryStream memStream = new MemoryStream();
 			xmlSerial.Serialize(memStream, this.LoadedPlaythroughs.Values.ToList<Playthrough>());
 						
-			// GetBuffer returns the whole backing array, which can be longer than the serialized
-			// XML; bytes past the stream's Length are unused capacity.
-			return memStream.GetBuffer();
+			// Only the serialized XML; the stream's backing array can be longer.
+			return memStream.ToArray();
 		}
 		
 		public void LoadPlaythroughs(byte[] buffer, out List<String> exceptions) {

@@ -395,21 +395,25 @@ namespace MetricsPanelPlugin
 
                     int index = 2;
 
-                    // Index only moves forward when a value is written, so a missing metric or a
-                    // "name" column shifts later values one column to the left.
+                    // Each column but "name", which has no table column, takes one slot; a
+                    // metric the data point lacks leaves its slot empty.
                     foreach (var column in mColumns)
                     {
+                        if (column[0] == "name")
+                        {
+                            continue;
+                        }
+
                         if (EditorPlugin.MetricTypes.ContainsKey(column[0]) &&
                             datapoint.Metrics.ContainsKey(EditorPlugin.MetricTypes[column[0]][0]))
                         {
                             row[index] = datapoint.Metrics[EditorPlugin.MetricTypes[column[0]][0]].GetMetricData();
-                            index++;
                         }
                         else if (column[0] == "time")
                         {
                             row[index] = datapoint.Time;
-                            index++;
                         }
+                        index++;
                     }
 
                     table.Rows.Add(row);
@@ -427,6 +431,11 @@ namespace MetricsPanelPlugin
                 Object[] aggregateData = new Object[table.Columns.Count];
                 foreach (var column in mColumns)
                 {
+                    if (column[0] == "name")
+                    {
+                        continue;
+                    }
+
                     if (column[1] != String.Empty)
                     {
                         // This builds an expression such as "Avg([Time])". Name and TimeId stay
@@ -434,8 +443,6 @@ namespace MetricsPanelPlugin
                         aggregateData[index] = reportTable.Compute(column[1] + "([" + column[2] + "])", "");
                     }
 
-                    // Index moves on for every column, including "name", which has no table
-                    // column; this can run past the end of the row.
                     index++;
                 }
 

@@ -1,7 +1,9 @@
 // Stand-in for the level editor that hosts the modules: its manager singletons, engine manager,
 // view and scene, and the base classes the modules derive from.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Windows.Forms;
 using System.Runtime.Serialization;
 using CSharpFramework.Math;
 using CSharpFramework.Scene;
@@ -18,9 +20,26 @@ namespace CSharpFramework
             PlayingInEditor,
         }
 
-        public static IScene Scene;
+        static IScene s_Scene;
         public static VisionViewBase ActiveView;
         public static IEngineManager EngineManager = new IEngineManager();
+        public static ApplicationLayout ApplicationLayout = new ApplicationLayout();
+        public static EditorGUI GUI = new EditorGUI();
+        public static event SceneChangedEventHandler SceneChanged;
+
+        /// <summary>
+        /// The open scene; setting it tells the plug-ins.
+        /// </summary>
+        public static IScene Scene
+        {
+            get { return s_Scene; }
+            set
+            {
+                s_Scene = value;
+                if (SceneChanged != null)
+                    SceneChanged(null, new SceneChangedArgs(value));
+            }
+        }
 
         // The slots the framework fills with its singletons, one per base type.
         public static IAssetManager AssetManager;
@@ -30,8 +49,54 @@ namespace CSharpFramework
         public static IVisibilityBuilder VisibilityBuilder;
     }
 
+    public class ApplicationLayout
+    {
+        public Control DockingArea = new Panel { Dock = DockStyle.Right, Width = 320 };
+    }
+
+    public class EditorGUI
+    {
+        public ToolStrip MainToolBar = new ToolStrip();
+    }
+
+    public class SceneChangedArgs : EventArgs
+    {
+        public IScene NewScene;
+
+        public SceneChangedArgs(IScene newScene)
+        {
+            NewScene = newScene;
+        }
+    }
+
+    public delegate void SceneChangedEventHandler(object sender, SceneChangedArgs e);
+
+    /// <summary>
+    /// The base of an editor plug-in; the editor creates it and calls InitPluginModule.
+    /// </summary>
+    public abstract class IEditorPluginModule
+    {
+        protected int _version;
+        protected string _name;
+
+        public string Name { get { return _name; } }
+        public abstract bool InitPluginModule();
+        public abstract bool DeInitPluginModule();
+        public virtual bool IsStandardPlugin { get { return false; } }
+    }
+
     public class IEngineManager
     {
+        public delegate void RenderSceneEventHandler(object sender, EventArgs e);
+
+        public event RenderSceneEventHandler OnBeforeRenderScene;
+
+        internal void RaiseBeforeRenderScene(object sender)
+        {
+            if (OnBeforeRenderScene != null)
+                OnBeforeRenderScene(sender, EventArgs.Empty);
+        }
+
         public enum ObjectKeyType_e
         {
             IPix2D,
@@ -44,14 +109,76 @@ namespace CSharpFramework
         public bool IsInitialized() { return m_bInitialized; }
     }
 
-    public class VisionViewBase
+    /// <summary>
+    /// One thing drawn in a frame: 3D text, a cross or an arrow, with its colour.
+    /// </summary>
+    public class DrawnPrimitive
+    {
+        public string Kind;
+        public Vector3F Position;
+        public Vector3F End;
+        public string Text;
+        public uint Color;
+
+        public override string ToString()
+        {
+            return string.Format("{0} ({1}, {2}, {3}){4} '{5}' color {6:X8}", Kind, Position.X, Position.Y, Position.Z,
+                Kind == "Arrow" ? string.Format(" -> ({0}, {1}, {2})", End.X, End.Y, End.Z) : "", Text, Color);
+        }
+    }
+
+    /// <summary>
+    /// The engine view. It draws nothing: a frame keeps what was drawn in it, and UpdateView renders
+    /// a frame and prints it when it differs from the one before.
+    /// </summary>
+    public class VisionViewBase : Panel
     {
         public Vector3F CameraPosition;
         public Vector3F CameraAngles;
+        public List<DrawnPrimitive> LastFrame = new List<DrawnPrimitive>();
+        string m_sLastPrinted = string.Empty;
+
+        public void WriteText3D(Vector3F pos, string text, uint color)
+        {
+            LastFrame.Add(new DrawnPrimitive { Kind = "Text3D", Position = pos, Text = text, Color = color });
+        }
+
+        public void RenderCross(Vector3F pos, float size, uint color, float width)
+        {
+            LastFrame.Add(new DrawnPrimitive { Kind = "Cross", Position = pos, Text = size.ToString(), Color = color });
+        }
+
+        public void RenderArrow(Vector3F start, Vector3F end, uint color, float size, float headSize)
+        {
+            LastFrame.Add(new DrawnPrimitive { Kind = "Arrow", Position = start, End = end, Color = color });
+        }
+
+        public void UpdateView(bool bImmediate)
+        {
+            LastFrame = new List<DrawnPrimitive>();
+            EditorManager.EngineManager.RaiseBeforeRenderScene(this);
+            string printed = string.Join(Environment.NewLine, LastFrame);
+            if (printed != m_sLastPrinted)
+                Console.WriteLine("frame: " + LastFrame.Count + " drawn" + (printed.Length > 0 ? Environment.NewLine + printed : ""));
+            m_sLastPrinted = printed;
+        }
     }
 
     public static class VisionColors
     {
+        public static readonly uint Red = RGB(255, 0, 0);
+        public static readonly uint Green = RGB(0, 255, 0);
+        public static readonly uint Blue = RGB(0, 0, 255);
+        public static readonly uint Cyan = RGB(0, 255, 255);
+        public static readonly uint Yellow = RGB(255, 255, 0);
+
+        public static uint RGBA(byte r, byte g, byte b, byte a) { return (uint)(a << 24 | r << 16 | g << 8 | b); }
+        public static uint RGB(byte r, byte g, byte b) { return RGBA(r, g, b, 255); }
+        public static byte GetR(uint color) { return (byte)(color >> 16); }
+        public static byte GetG(uint color) { return (byte)(color >> 8); }
+        public static byte GetB(uint color) { return (byte)color; }
+        public static byte GetA(uint color) { return (byte)(color >> 24); }
+
         /// <summary>
         /// The colour packed as the engine keeps it: alpha in the top byte, then red, green, blue.
         /// </summary>

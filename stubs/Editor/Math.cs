@@ -6,11 +6,21 @@ namespace CSharpFramework.Math
         public float X, Y, Z;
         public static readonly Vector3F Zero = new Vector3F(0, 0, 0);
 
+        public override string ToString()
+        {
+            return X + ":" + Y + ":" + Z;
+        }
+
         public Vector3F(float x, float y, float z)
         {
             X = x;
             Y = y;
             Z = z;
+        }
+
+        public static Vector3F operator +(Vector3F a, Vector3F b)
+        {
+            return new Vector3F(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         }
     }
 
