@@ -1,19 +1,14 @@
 using CSharpFramework.Scene;
 using CSharpFramework.Serialization;
 using CSharpFramework.Math;
-using CSharpFramework.DynamicProps;
+using CSharpFramework.DynamicProperties;
 using System.Windows.Forms;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
 using CSharpFramework;
-using CSharpFramework.Actions;
-using CSharpFramework.View;
 using CSharpFramework.BaseTypes;
-using CSharpFramework.Dialogs;
-using CSharpFramework.PropertyEditors;
 using CSharpFramework.Shapes;
-using CSharpFramework.Controls;
 
 
 

@@ -2,16 +2,12 @@ using System;
 using CSharpFramework.Scene;
 using CSharpFramework.Serialization;
 using CSharpFramework.Math;
-using CSharpFramework.DynamicProps;
+using CSharpFramework.DynamicProperties;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using CSharpFramework;
-using CSharpFramework.Dialogs;
-using CSharpFramework.Actions;
 using CSharpFramework.BaseTypes;
-using CSharpFramework.Controls;
 using ParticleEditorFramework.Particle;
-using VirtualSceneGraph.Particle;
 
 namespace ParticleManaged
 {
@@ -168,6 +164,44 @@ namespace ParticleManaged
 
 			return dest;
 		}
+		/// <summary>
+		/// Exchange helper function that transfers a curve from/to the native dll structure, each
+		/// point through CurvePoint_Exchange
+		/// </summary>
+		unsafe public void Curve2D_Exchange(Curve2D curve, VCurve2D* q, [MarshalAs(UnmanagedType.U1)]bool bToNative, float fYMin, float fYMax)
+		{
+			if (bToNative)
+			{
+				q->AllocatePoints(curve.Points.Count);
+				for (int i = 0; i < curve.Points.Count; i++)
+					CurvePoint_Exchange(curve.Points[i], &q->m_pPoints[i], true, fYMin, fYMax);
+			} else
+			{
+				curve.Points.Clear();
+				for (int i = 0; i < q->m_iPointCount; i++)
+				{
+					CurvePoint p = new CurvePoint();
+					CurvePoint_Exchange(p, &q->m_pPoints[i], false, fYMin, fYMax);
+					curve.Points.Add(p);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Writes the template's emitters into the native effect and shows it as the preview;
+		/// false while there is no native effect.
+		/// </summary>
+		unsafe public bool DoExport()
+		{
+			if (m_pFX == null)
+				return false;
+			m_pFX->SetEmitterCount(Emitters.Count);
+			for (int i = 0; i < Emitters.Count; i++)
+				Emitter_ToNative(Emitters[i], &m_pFX->m_pEmitters[i]);
+			ParticleEngineManager.SetParticleFXInstance(m_pFX);
+			return true;
+		}
+
 		#endregion
 
 		#region Members

@@ -3,16 +3,11 @@ using System.Runtime.InteropServices;
 using System.Diagnostics;
 
 using CSharpFramework;
-using CSharpFramework.Actions;
 using CSharpFramework.Scene;
-using CSharpFramework.View;
 using CSharpFramework.UndoRedo;
 using CSharpFramework.Math;
 using CSharpFramework.Shapes;
-using CSharpFramework.Dialogs;
 using CSharpFramework.BaseTypes;
-using CSharpFramework.PropertyEditors;
-using CSharpFramework.Controls;
 
 
 namespace ParticleManaged
@@ -101,6 +96,28 @@ namespace ParticleManaged
 		public static unsafe VisParticleEffect_cl* GetParticleFXInstance()
 		{
 			return g_pParticleFXInstance;
+		}
+
+		/// <summary>
+		/// Disposes the preview instance, if there is one.
+		/// </summary>
+		public static unsafe void RemoveParticleFXInstance()
+		{
+			if (g_pParticleFXInstance != null)
+			{
+				g_pParticleFXInstance->DisposeObject();
+				g_pParticleFXInstance = null;
+			}
+		}
+
+		/// <summary>
+		/// Shows an instance of the exported effect as the preview.
+		/// </summary>
+		internal static unsafe void SetParticleFXInstance(VisParticleEffectFile_cl* pFX)
+		{
+			RemoveParticleFXInstance();
+			g_pParticleFXInstance = pFX->CreateParticleEffectInstance();
+			g_pParticleFXInstance->m_bLooped = Native.__Wrappers_Particle.__NotManaged.g_bLooped;
 		}
 
 		#region static members

@@ -34,6 +34,7 @@ namespace EditorHost
             EditorManager.EngineManager.InitEngine();
             ManagedFramework.ManagedFramework.OneTimeInit();
             ExtendedManaged.ManagedModule.InitManagedModule();
+            ParticleManaged.ManagedModule.InitManagedModule();
 
             List<IEditorPluginModule> plugins = new List<IEditorPluginModule> { new MetricsPanelPlugin.EditorPlugin() };
             foreach (IEditorPluginModule plugin in plugins)
@@ -52,6 +53,7 @@ namespace EditorHost
             EditorManager.Scene = null;
             for (int i = plugins.Count - 1; i >= 0; i--)
                 plugins[i].DeInitPluginModule();
+            ParticleManaged.ManagedModule.DeInitManagedModule();
             ExtendedManaged.ManagedModule.DeInitManagedModule();
             ManagedFramework.ManagedFramework.OneTimeDeInit();
             EditorManager.EngineManager.DeInitEngine();

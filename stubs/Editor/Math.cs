@@ -24,6 +24,11 @@ namespace CSharpFramework.Math
         }
     }
 
+    public struct Vector2F
+    {
+        public float X, Y;
+    }
+
     public struct Matrix3F
     {
         public float M11, M12, M13, M21, M22, M23, M31, M32, M33;
