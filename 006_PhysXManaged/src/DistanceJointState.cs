@@ -169,5 +169,24 @@ namespace PhysXManaged
 		protected bool m_bSpringy;
 		protected float m_fSpringCoefficient;
 		protected float m_fSpringDamper;
+
+		/// <summary>
+		/// Neither distance is enforced and the joint is not springy.
+		/// </summary>
+		public void SetToDefault()
+		{
+			m_fMinDistance = 0.0f;
+			m_fMaxDistance = 0.0f;
+			m_bMinDistanceEnabled = false;
+			m_bMaxDistanceEnabled = false;
+			m_bSpringy = false;
+			m_fSpringCoefficient = 0.0f;
+			m_fSpringDamper = 0.0f;
+		}
+
+		protected unsafe override NxJointDesc* CreateNativeDesc()
+		{
+			return NxJointDesc.Create(NxJointType.NX_JOINT_DISTANCE);
+		}
 	}
 }

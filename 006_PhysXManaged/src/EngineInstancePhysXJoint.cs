@@ -6,8 +6,6 @@ using CSharpFramework.Math;
 using CSharpFramework.Shapes;
 using CSharpFramework.Scene;
 using CSharpFramework.Serialization;
-using CSharpFramework.Visualization;
-using Shapes;
 using VisionManaged;
 
 namespace PhysXManaged
@@ -62,6 +60,22 @@ namespace PhysXManaged
 				pOutPos->x = 0.0f;
 			}
 			return pOutPos;
+		}
+
+		public unsafe ActorDescription(long iActorId, VisBaseEntity_cl* pEntity, ref Vector3F vLocalSpacePosition)
+		{
+			this.iActorId = iActorId;
+			m_pStaticAnchorShape = null;
+			m_pEntityPtr = pEntity;
+			vRelEntityPos = vLocalSpacePosition;
+		}
+
+		/// <summary>
+		/// Lets go of the entity.
+		/// </summary>
+		public unsafe void ReleaseNativeData()
+		{
+			m_pEntityPtr = null;
 		}
 
 		public long GetId() { return iActorId; }
@@ -306,6 +320,38 @@ namespace PhysXManaged
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Releases the native joint and, once both actors and the joint state are set, builds
+		/// the descriptor from the state and the actors and creates the native joint again.
+		/// </summary>
+		protected unsafe void RecreateNativeJoint()
+		{
+			if (m_pJoint != null)
+			{
+				m_pJoint->Release();
+				m_pJoint = null;
+			}
+
+			m_bConfigurationValid = m_pJointState != null && AreBothActorsDefined();
+			if (!m_bConfigurationValid)
+				return;
+
+			NxJointDesc* pDesc = m_pJointState.GetNativeDesc();
+			pDesc->Actor0 = m_pFirstActorSetup.GetEntity();
+			pDesc->Actor1 = m_pSecondActorSetup.GetEntity();
+			m_pFirstActorSetup.GetAnchorPosition(&pDesc->LocalAnchor0);
+			m_pSecondActorSetup.GetAnchorPosition(&pDesc->LocalAnchor1);
+			pDesc->GlobalAnchor.x = m_posX; pDesc->GlobalAnchor.y = m_posY; pDesc->GlobalAnchor.z = m_posZ;
+			pDesc->GlobalAxis.x = m_dirX; pDesc->GlobalAxis.y = m_dirY; pDesc->GlobalAxis.z = m_dirZ;
+			m_pJoint = vPhysXJoint.Create(pDesc);
+			UpdateBreakableState();
+		}
+
+		protected unsafe VisBaseEntity_cl* GetNativeEntityFromEngineInstance(EngineInstanceEntity pEntity)
+		{
+			return pEntity != null ? (VisBaseEntity_cl*)pEntity.GetNativeObject().ToPointer() : null;
 		}
 
 		// --------------------------------------------------------------------------------------

@@ -48,5 +48,17 @@ namespace PhysXManaged
 		}
 
 		#endregion
+
+		/// <summary>
+		/// A fixed joint has no settings of its own.
+		/// </summary>
+		public void SetToDefault()
+		{
+		}
+
+		protected unsafe override NxJointDesc* CreateNativeDesc()
+		{
+			return NxJointDesc.Create(NxJointType.NX_JOINT_FIXED);
+		}
 	}
 }

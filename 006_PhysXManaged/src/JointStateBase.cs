@@ -47,6 +47,24 @@ namespace PhysXManaged
 		protected virtual unsafe void NativeToManaged(NxJointDesc* nativeDesc) { }
 		protected virtual unsafe void ManagedToNative(NxJointDesc* nativeDesc) { }
 
+		/// <summary>
+		/// A native descriptor of this joint's kind, filled from the state.
+		/// </summary>
+		public unsafe NxJointDesc* GetNativeDesc()
+		{
+			NxJointDesc* pDesc = CreateNativeDesc();
+			ManagedToNative(pDesc);
+			return pDesc;
+		}
+
+		/// <summary>
+		/// Reads the state back from a native descriptor.
+		/// </summary>
+		public unsafe void SetFromNativeDesc(NxJointDesc* pDesc)
+		{
+			NativeToManaged(pDesc);
+		}
+
 		#region ISerializable Members
 
 		public virtual void GetObjectData(SerializationInfo si, StreamingContext sc)

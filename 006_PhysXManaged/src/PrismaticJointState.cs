@@ -47,5 +47,17 @@ namespace PhysXManaged
 		}
 
 		#endregion
+
+		/// <summary>
+		/// A prismatic joint has no settings of its own.
+		/// </summary>
+		public void SetToDefault()
+		{
+		}
+
+		protected unsafe override NxJointDesc* CreateNativeDesc()
+		{
+			return NxJointDesc.Create(NxJointType.NX_JOINT_PRISMATIC);
+		}
 	}
 }

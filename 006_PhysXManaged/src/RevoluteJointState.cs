@@ -258,6 +258,21 @@ namespace PhysXManaged
       nativeDesc->Spring.TargetValue = pSpringDesc.TargetValue;
     }
 
+    /// <summary>
+    /// Limits, motor and spring are all off.
+    /// </summary>
+    public void SetToDefault()
+    {
+      m_bLimitEnabled = false;
+      m_bMotorEnabled = false;
+      m_bSpringy = false;
+    }
+
+    protected unsafe override NxJointDesc* CreateNativeDesc()
+    {
+      return NxJointDesc.Create(NxJointType.NX_JOINT_REVOLUTE);
+    }
+
     protected JointLimitPairDesc m_pLimitDesc;
     protected JointMotorDesc m_pMotorDesc;
     protected JointSpringDesc m_pSpringDesc;

@@ -35,6 +35,7 @@ namespace EditorHost
             ManagedFramework.ManagedFramework.OneTimeInit();
             ExtendedManaged.ManagedModule.InitManagedModule();
             ParticleManaged.ManagedModule.InitManagedModule();
+            PhysXManaged.ManagedModule.InitManagedModule();
 
             List<IEditorPluginModule> plugins = new List<IEditorPluginModule> { new MetricsPanelPlugin.EditorPlugin() };
             foreach (IEditorPluginModule plugin in plugins)
@@ -53,6 +54,7 @@ namespace EditorHost
             EditorManager.Scene = null;
             for (int i = plugins.Count - 1; i >= 0; i--)
                 plugins[i].DeInitPluginModule();
+            PhysXManaged.ManagedModule.DeInitManagedModule();
             ParticleManaged.ManagedModule.DeInitManagedModule();
             ExtendedManaged.ManagedModule.DeInitManagedModule();
             ManagedFramework.ManagedFramework.OneTimeDeInit();

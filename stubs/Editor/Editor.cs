@@ -30,6 +30,8 @@ namespace CSharpFramework
         /// <summary>
         /// The open scene; setting it tells the plug-ins.
         /// </summary>
+        public static EditorSettings Settings = new EditorSettings();
+
         public static IScene Scene
         {
             get { return s_Scene; }
@@ -47,6 +49,31 @@ namespace CSharpFramework
         public static IShapeComponentManager ShapeComponentManager;
         public static IRendererNodeManager RendererNodeManager;
         public static IVisibilityBuilder VisibilityBuilder;
+    }
+
+    public class EditorSettings
+    {
+        public float GlobalUnitScaling = 1.0f;
+    }
+
+    /// <summary>
+    /// The order of a property in the property grid.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class PropertyOrderAttribute : Attribute
+    {
+        public int Order;
+
+        public PropertyOrderAttribute(int order)
+        {
+            Order = order;
+        }
+    }
+
+    public static class Utils
+    {
+        public static float RadianToGrad(float fRadian) { return fRadian * (180.0f / (float)System.Math.PI); }
+        public static float GradToRadian(float fGrad) { return fGrad * ((float)System.Math.PI / 180.0f); }
     }
 
     public class ApplicationLayout
@@ -283,6 +310,13 @@ namespace CSharpFramework
     /// </summary>
     public abstract class IEngineShapeInstance
     {
+        public virtual void DisposeObject() { }
+        public virtual void SetVisible(bool bStatus) { }
+        public virtual void SetOrientation(float yaw, float pitch, float roll) { }
+        public virtual void SetScaling(float x, float y, float z) { }
+        public virtual bool GetLocalBoundingBox(ref BoundingBox bbox) { return false; }
+        public virtual void TraceShape(Shape3D ownerShape, Vector3F rayStart, Vector3F rayEnd, ref ShapeTraceResult result) { }
+        public virtual bool OnExport(SceneExportInfo info) { return true; }
         public virtual void SetUniqueID(ulong iID) { }
         public virtual IntPtr GetNativeObject() { return IntPtr.Zero; }
         public virtual void OnAttachToParent(IEngineShapeInstance pNewParent) { }
@@ -297,6 +331,19 @@ namespace CSharpFramework
     }
 }
 
+namespace VisionManaged
+{
+    /// <summary>
+    /// The engine instance of an entity shape; its native object is the engine's entity.
+    /// </summary>
+    public class EngineInstanceEntity : CSharpFramework.IEngineShapeInstance
+    {
+        public IntPtr NativeEntity;
+
+        public override IntPtr GetNativeObject() { return NativeEntity; }
+    }
+}
+
 namespace CSharpFramework.AssetManagement
 {
     public abstract class IAssetManager
@@ -307,6 +354,14 @@ namespace CSharpFramework.AssetManagement
 
 namespace CSharpFramework.Scene
 {
+    /// <summary>
+    /// What an export writes into: the native archive of the scene's shapes.
+    /// </summary>
+    public class SceneExportInfo
+    {
+        public IntPtr NativeShapeArchivePtr;
+    }
+
     public class SceneExportProfile
     {
         public string AbsoluteReplacementResourcePath;

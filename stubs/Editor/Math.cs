@@ -68,6 +68,11 @@ namespace CSharpFramework.Math
 
         public BoundingBox(float x1, float y1, float z1, float x2, float y2, float z2)
         {
+            Set(x1, y1, z1, x2, y2, z2);
+        }
+
+        public void Set(float x1, float y1, float z1, float x2, float y2, float z2)
+        {
             X1 = x1; Y1 = y1; Z1 = z1;
             X2 = x2; Y2 = y2; Z2 = z2;
             Valid = true;

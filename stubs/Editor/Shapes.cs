@@ -2,12 +2,14 @@
 using System;
 using System.Collections.Generic;
 using CSharpFramework.DynamicProperties;
+using CSharpFramework.Math;
 
 namespace CSharpFramework.Shapes
 {
     public class Shape3D
     {
         public string ShapeName;
+        public Vector3F Position;
 
         public Shape3D(string name)
         {
@@ -57,6 +59,15 @@ namespace CSharpFramework.Shapes
     public class LinkTarget : ShapeLink
     {
         public LinkTarget(Shape3D owner, string primaryStringId) : base(owner, primaryStringId) { }
+    }
+
+    /// <summary>
+    /// The result of tracing a ray against shapes.
+    /// </summary>
+    public class ShapeTraceResult
+    {
+        public Shape3D HitShape;
+        public float Distance;
     }
 
     public class LinkCollection : List<ShapeLink>
