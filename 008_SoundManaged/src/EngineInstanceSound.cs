@@ -1,11 +1,9 @@
 using ManagedFramework;
 using System.Runtime.InteropServices;
 using CSharpFramework;
-using CSharpFramework.Actions;
 using CSharpFramework.Shapes;
 using CSharpFramework.Math;
 using CSharpFramework.Serialization;
-using CSharpFramework.Math.Collision;
 
 namespace SoundManaged
 {
@@ -30,6 +28,31 @@ namespace SoundManaged
         public unsafe override void DisposeObject()
         {
             DisposeNativeInstance();
+        }
+
+
+        /// <summary>
+        /// Creates the native sound from the sound file with the creation flags, in place of any
+        /// earlier one.
+        /// </summary>
+        public unsafe void CreateNativeInstance(string filename, SoundCreationFlags_e eFlags)
+        {
+            DisposeNativeInstance();
+            m_pSound = VSoundObject.Create(filename, (int)eFlags);
+            m_eSoundFlags = eFlags;
+        }
+
+
+        /// <summary>
+        /// Releases the native sound; later calls on this instance do nothing.
+        /// </summary>
+        public unsafe void DisposeNativeInstance()
+        {
+            if (m_pSound != null)
+            {
+                m_pSound->DisposeObject();
+                m_pSound = null;
+            }
         }
 
 

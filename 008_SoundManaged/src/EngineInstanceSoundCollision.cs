@@ -4,8 +4,6 @@ using CSharpFramework.Shapes;
 
 using System.Windows.Forms;
 
-using CSharpFramework.Math.Collision;
-using CSharpFramework.Actions;
 using CSharpFramework.Math;
 
 namespace SoundManaged

@@ -36,6 +36,7 @@ namespace EditorHost
             ExtendedManaged.ManagedModule.InitManagedModule();
             ParticleManaged.ManagedModule.InitManagedModule();
             PhysXManaged.ManagedModule.InitManagedModule();
+            SoundManaged.ManagedModule.InitManagedModule();
 
             List<IEditorPluginModule> plugins = new List<IEditorPluginModule> { new MetricsPanelPlugin.EditorPlugin() };
             foreach (IEditorPluginModule plugin in plugins)
@@ -54,6 +55,7 @@ namespace EditorHost
             EditorManager.Scene = null;
             for (int i = plugins.Count - 1; i >= 0; i--)
                 plugins[i].DeInitPluginModule();
+            SoundManaged.ManagedModule.DeInitManagedModule();
             PhysXManaged.ManagedModule.DeInitManagedModule();
             ParticleManaged.ManagedModule.DeInitManagedModule();
             ExtendedManaged.ManagedModule.DeInitManagedModule();
