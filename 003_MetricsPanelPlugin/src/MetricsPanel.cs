@@ -95,6 +95,9 @@ namespace MetricsPanelPlugin
             get { return mPlaythroughs.Where(i => i.IsChecked).Select(i => (Playthrough)i.Value).ToList(); }
         }
 
+        /// <summary>
+        /// Metrics are drawn while the panel is enabled (a scene is open) and shown.
+        /// </summary>
         public bool RenderingEnabled()
         {
             return Enabled && !IsHidden;

@@ -66,8 +66,6 @@ namespace CSharpFramework.Shapes
     /// </summary>
     public class ShapeTraceResult
     {
-        public Shape3D HitShape;
-        public float Distance;
     }
 
     public class LinkCollection : List<ShapeLink>
