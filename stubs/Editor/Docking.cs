@@ -10,10 +10,6 @@ namespace CSharpFramework.Docking
     {
         Control m_DockingArea;
 
-        public DockableForm()
-        {
-        }
-
         public DockableForm(Control dockingArea)
         {
             m_DockingArea = dockingArea;

@@ -123,8 +123,6 @@ public unsafe struct vPhysXJoint
     [FieldOffset(28)] public float m_fMaxForce;
     [FieldOffset(32)] public float m_fMaxTorque;
 
-    public static int s_iJointsAlive;
-
     /// <summary>
     /// A new joint with a copy of the descriptor.
     /// </summary>
@@ -134,7 +132,6 @@ public unsafe struct vPhysXJoint
         pJoint->m_pDesc = NativeHeap.New<NxJointDesc>();
         *pJoint->m_pDesc = *pDesc;
         pJoint->m_iRefCount = 1;
-        s_iJointsAlive++;
         return pJoint;
     }
 
@@ -147,8 +144,7 @@ public unsafe struct vPhysXJoint
 
     public void Release()
     {
-        if (--m_iRefCount == 0)
-            s_iJointsAlive--;
+        m_iRefCount--;
     }
 }
 
