@@ -37,7 +37,6 @@ internal static unsafe class Fn
 
     [DllImport(Lua)] public static extern void lua_pushnil(lua_State* L);
     [DllImport(Lua)] public static extern int lua_next(lua_State* L, int idx);
-    [DllImport(Lua)] public static extern int lua_isstring(lua_State* L, int idx);
     [DllImport(Lua)] public static extern byte* lua_tolstring(lua_State* L, int idx, nint len);
     [DllImport(Lua)] public static extern int lua_type(lua_State* L, int idx);
     [DllImport(Lua)] public static extern void lua_settop(lua_State* L, int idx);

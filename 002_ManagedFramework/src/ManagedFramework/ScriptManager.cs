@@ -13,7 +13,7 @@ namespace ManagedFramework
         /// <summary>
         /// Lua type tags as returned by lua_type.
         /// </summary>
-        private const int LUA_TLIGHTUSERDATA = 2;
+        private const int LUA_TSTRING = 4;
         private const int LUA_TTABLE = 5;
         private const int LUA_TFUNCTION = 6;
 
@@ -34,10 +34,9 @@ namespace ManagedFramework
             // and the value at -1, until it returns 0 at the end of the table.
             while (Fn.lua_next(L, LUA_GLOBALSINDEX) != 0)
             {
-                // Numeric keys also pass lua_isstring; lua_tolstring would then turn the key in
-                // place into a string, which can break lua_next, so only keys that are really
-                // strings are safe to read.
-                if (Fn.lua_isstring(L, -2) != 0)            // string value at stack pos=key
+                // Only keys that are really strings are read: lua_tolstring would turn a numeric
+                // key in place into a string, which breaks lua_next, so those are skipped.
+                if (Fn.lua_type(L, -2) == LUA_TSTRING)            // string value at stack pos=key
                 {
                     SymbolType type;
                     string sSymbol = new string((sbyte*)Fn.lua_tolstring(L, -2, 0));
@@ -46,7 +45,7 @@ namespace ManagedFramework
                         type = SymbolType.Table;
                     else if (Fn.lua_type(L, -1) == LUA_TFUNCTION)
                         type = SymbolType.Function;
-                    else if (Fn.lua_type(L, -1) == LUA_TLIGHTUSERDATA)
+                    else if (Fn.lua_type(L, -1) == LUA_TSTRING)
                         type = SymbolType.String;
                     else
                         type = SymbolType.Number;
@@ -75,10 +74,10 @@ namespace ManagedFramework
             // push nil as first key for Lua table iteration
             Fn.lua_pushnil(L);
             // The registry's string-keyed tables are treated as class metatables, and their
-            // function entries are gathered.
+            // string-keyed function entries are gathered; numeric keys are skipped.
             while (Fn.lua_next(L, LUA_REGISTRYINDEX) != 0)
             {
-                if (Fn.lua_isstring(L, -2) != 0 && Fn.lua_type(L, -1) == LUA_TTABLE) // first level in the registry
+                if (Fn.lua_type(L, -2) == LUA_TSTRING && Fn.lua_type(L, -1) == LUA_TTABLE) // first level in the registry
                 {
                     // push nil as first key for Lua table iteration
                     Fn.lua_pushnil(L);
@@ -87,7 +86,7 @@ namespace ManagedFramework
                     {
                         // Only function values pass this check, so the Table and other branches
                         // below never match here.
-                        if (Fn.lua_isstring(L, -2) != 0 && Fn.lua_type(L, -1) == LUA_TFUNCTION) // second level Table is the actual class
+                        if (Fn.lua_type(L, -2) == LUA_TSTRING && Fn.lua_type(L, -1) == LUA_TFUNCTION) // second level Table is the actual class
                         {
                             // Names starting with "__" are metamethods and are skipped. The second
                             // character is only read when the first is '_', which stays within a
@@ -106,7 +105,7 @@ namespace ManagedFramework
                                     type = SymbolType.Table;
                                 else if (Fn.lua_type(L, -1) == LUA_TFUNCTION)
                                     type = SymbolType.Function;
-                                else if (Fn.lua_type(L, -1) == LUA_TLIGHTUSERDATA)
+                                else if (Fn.lua_type(L, -1) == LUA_TSTRING)
                                     type = SymbolType.String;
                                 else
                                     type = SymbolType.Number;
@@ -133,8 +132,8 @@ namespace ManagedFramework
         }
 
         /// <summary>
-        /// Same mapping as the inline checks above: light userdata is shown as String, and any
-        /// other type as Number.
+        /// Same mapping as the inline checks above: a string is shown as String, and any other
+        /// type as Number.
         /// </summary>
         private unsafe static SymbolType GetSymbolTypeForValue(lua_State* L, int index)
         {
@@ -143,7 +142,7 @@ namespace ManagedFramework
                 return SymbolType.Table;
             else if (Fn.lua_type(L, index) == LUA_TFUNCTION)
                 return SymbolType.Function;
-            else if (Fn.lua_type(L, index) == LUA_TLIGHTUSERDATA)
+            else if (Fn.lua_type(L, index) == LUA_TSTRING)
                 return SymbolType.String;
             else
                 return SymbolType.Number;

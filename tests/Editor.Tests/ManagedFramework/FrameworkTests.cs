@@ -233,6 +233,7 @@ namespace Editor.Tests.ManagedFrameworkTests
         [DllImport("liblua5.1.so.0")] static extern int lua_pcall(lua_State* L, int nargs, int nresults, int errfunc);
         [DllImport("liblua5.1.so.0")] static extern int luaL_newmetatable(lua_State* L, string name);
         [DllImport("liblua5.1.so.0")] static extern void lua_setfield(lua_State* L, int idx, string k);
+        [DllImport("liblua5.1.so.0")] static extern int luaL_ref(lua_State* L, int t);
 
         [Fact]
         public void LuaGlobalsAndMetatableFunctionsAreListed()
@@ -240,11 +241,14 @@ namespace Editor.Tests.ManagedFrameworkTests
             lua_State* L = ManagedWrapper.VScriptManager.Instance->MainState;
             luaL_newmetatable(L, "VisObject");
             lua_setfield(L, -10002, "VisObjectMeta");
-            Assert.Equal(0, luaL_loadstring(L, "count = 3; name = 'x'; function Spawn() end; VisObjectMeta.__index = function() end; function VisObjectMeta.SetPosition() end; function VisObjectMeta.Spawn() end"));
-            Assert.Equal(0, lua_pcall(L, 0, 0, 0));
+            Assert.Equal(0, luaL_loadstring(L, "count = 3; name = 'x'; function Spawn() end; VisObjectMeta.__index = function() end; function VisObjectMeta.SetPosition() end; function VisObjectMeta.Spawn() end; return 5, VisObjectMeta"));
+            Assert.Equal(0, lua_pcall(L, 0, 2, 0));
+            luaL_ref(L, -10000); // the metatable again, under a number key of the registry
+            luaL_ref(L, -10002); // a number-keyed global
 
             var globals = ScriptManager.GetGlobalSymbols().ToDictionary(s => s.Name, s => s.Type);
             Assert.Equal(SymbolType.Number, globals["count"]);
+            Assert.Equal(SymbolType.String, globals["name"]);
             Assert.Equal(SymbolType.Function, globals["Spawn"]);
             Assert.Equal(SymbolType.Table, globals["VisObjectMeta"]);
             Assert.Equal(new[] { "SetPosition", "Spawn" }, ScriptManager.GetFunctionsFromMetaTables().Select(s => s.Name).OrderBy(n => n));
