@@ -72,8 +72,9 @@ namespace ManagedFramework
         [return: MarshalAs(UnmanagedType.U1)]
         public override bool CanRestart()
         {
-            // Unlike the restart itself, this does not check for null, so both values must already
-            // be set.
+            // As for the restart itself, both values of the last remote load must be set and not
+            // empty; before any load nothing can be restarted.
+            if (m_szCurrentRemoteAppDir != null && m_szCurrentRemoteAppName != null)
             if (!m_szCurrentRemoteAppDir.Equals(string.Empty) && !m_szCurrentRemoteAppName.Equals(string.Empty))
              return true;
             return false;

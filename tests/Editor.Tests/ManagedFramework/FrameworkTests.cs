@@ -260,6 +260,7 @@ namespace Editor.Tests.ManagedFrameworkTests
             var platform = new VisionPlatformManager();
             Assert.False(platform.IsInitialized());
             Assert.False(platform.RestartCurrentScene());
+            Assert.False(platform.CanRestart());
             Assert.True(platform.LoadScene("/data/levels", "Harbour.vscene"));
             Assert.True(platform.IsInitialized());
             Assert.True(platform.CanRestart());
