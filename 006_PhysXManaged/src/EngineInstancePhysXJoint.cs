@@ -119,6 +119,18 @@ namespace PhysXManaged
 			m_posZ = z;
 		}
 
+		/// <summary>
+		/// Keeps the joint axis: the direction that the orientation (degrees; yaw about z, then
+		/// pitch about y, then roll about x) turns the local x axis to.
+		/// </summary>
+		public override void SetOrientation(float yaw, float pitch, float roll)
+		{
+			double fYaw = yaw * Math.PI / 180.0, fPitch = pitch * Math.PI / 180.0;
+			m_dirX = (float)(Math.Cos(fYaw) * Math.Cos(fPitch));
+			m_dirY = (float)(Math.Sin(fYaw) * Math.Cos(fPitch));
+			m_dirZ = (float)-Math.Sin(fPitch);
+		}
+
 		public override void SetScaling(float x, float y, float z)
 		{
 		}

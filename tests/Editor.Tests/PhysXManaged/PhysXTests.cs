@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using CSharpFramework;
@@ -174,8 +175,11 @@ namespace Editor.Tests.PhysXManagedTests
             revolute.BreakableSettings.IsBreakable = true;
             revolute.BreakableSettings.MaxForce = 50;
             revolute.BreakableSettings.MaxTorque = 60;
+            joint.SetOrientation(90, 0, 0);
             joint.SetJointType(PhysXJointType_e.Revolute, revolute);
             vPhysXJoint* pSecond = Joint(joint);
+            VVertex3f axis = pSecond->m_pDesc->GlobalAxis;
+            Assert.Equal(new[] { 0f, 1f, 0f }, new[] { axis.x, axis.y, axis.z }.Select(v => (float)Math.Round(v, 5)));
             Assert.Equal(0, pFirst->m_iRefCount);
             Assert.Equal(NxJointType.NX_JOINT_REVOLUTE, pSecond->m_pDesc->Type);
             Assert.True(pSecond->m_bBreakable);
