@@ -36,7 +36,7 @@ namespace ManagedBase
         {
             using (Bitmap source = new Bitmap(filename))
             {
-                bool bHasAlpha = Image.IsAlphaPixelFormat(source.PixelFormat);
+                bool bHasAlpha = Image.IsAlphaPixelFormat(source.PixelFormat) || (source.Flags & (int)System.Drawing.Imaging.ImageFlags.HasAlpha) != 0;
                 Bitmap alphaMap = new Bitmap(source.Width, source.Height);
                 for (int y = 0; y < source.Height; y++)
                 {

@@ -114,6 +114,11 @@ namespace Editor.Tests.ManagedBaseTests
                 Assert.Equal(64, alpha.GetPixel(1, 1).R);
             using (var opaque = (Bitmap)ImageLoader.LoadAlphaMap(MakePng(Color.White, false)))
                 Assert.Equal(255, opaque.GetPixel(1, 1).R);
+            // 3x1 palette PNG whose third colour is transparent (tRNS 255, 255, 0)
+            string palette = Path.Combine(Path.GetTempPath(), "imageloader-" + System.Guid.NewGuid() + ".png");
+            File.WriteAllBytes(palette, System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAMAAAABCAMAAAAsPuSGAAAACVBMVEX/AAAAAP8A/wCHDR4IAAAAA3RSTlP//wDXyg1BAAAADElEQVR4nGNgYGQCAAAIAAQ24LCmAAAAAElFTkSuQmCC"));
+            using (var indexed = (Bitmap)ImageLoader.LoadAlphaMap(palette))
+                Assert.Equal(new byte[] { 255, 255, 0 }, new[] { indexed.GetPixel(0, 0).R, indexed.GetPixel(1, 0).R, indexed.GetPixel(2, 0).R });
         }
 
         [Fact]
