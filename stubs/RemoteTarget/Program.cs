@@ -83,6 +83,8 @@ namespace RemoteTarget
                 string identifier = ReadIdentifier(content);
                 Console.WriteLine("CONN from '" + identifier + "'");
                 WriteFrame(stream, identifier.Length == 0 ? "FAIL" : "ACPT", new byte[0]);
+                if (identifier.Length == 0)
+                    return; // a refused connection is closed
                 while (ReadFrame(stream, out type, out content))
                 {
                     Console.WriteLine("echo " + type + " (" + content.Length + " bytes)");

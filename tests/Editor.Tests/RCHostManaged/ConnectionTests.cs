@@ -122,6 +122,9 @@ namespace Editor.Tests.RCHostManagedTests
             Connect(target, "editor").Close();
             var e = Assert.Throws<InvalidOperationException>(() => new TargetConnection(target, ""));
             Assert.Equal("Got fail message from target!", e.Message);
+            // the refused connection is closed by the target, so the next one gets its handshake
+            var next = System.Threading.Tasks.Task.Run(() => new TargetConnection(target, "my-editor").Connected);
+            Assert.True(next.Wait(3000) && next.Result);
         }
 
         [Fact]
