@@ -44,7 +44,8 @@ namespace SoundManaged
 
 
         /// <summary>
-        /// Releases the native sound; later calls on this instance do nothing.
+        /// Releases the native sound; later calls to the setters that check for a null sound do
+        /// nothing, while AddFlag and RemoveFlag still need a sound.
         /// </summary>
         public unsafe void DisposeNativeInstance()
         {
