@@ -2,6 +2,7 @@ using CSharpFramework.Serialization;
 using CSharpFramework.Shapes;
 using CSharpFramework;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -100,9 +101,9 @@ namespace MetricsPanelPlugin
                 Vector3F pos;
                 try
                 {
-                    // float.Parse uses the current culture, so the decimal separator must match
-                    // the machine's locale.
-                    pos = new Vector3F(float.Parse(posStr[0]), float.Parse(posStr[1]), float.Parse(posStr[2]));
+                    // Numbers are read with the invariant culture, so a recording's dot decimals
+                    // load on a machine of any locale.
+                    pos = new Vector3F(float.Parse(posStr[0], CultureInfo.InvariantCulture), float.Parse(posStr[1], CultureInfo.InvariantCulture), float.Parse(posStr[2], CultureInfo.InvariantCulture));
                 }
                 catch (Exception ex)
                 {
@@ -112,7 +113,7 @@ namespace MetricsPanelPlugin
                 Vector3F dir;
                 try
                 {
-                    dir = new Vector3F(float.Parse(dirStr[0]), float.Parse(dirStr[1]), float.Parse(dirStr[2]));
+                    dir = new Vector3F(float.Parse(dirStr[0], CultureInfo.InvariantCulture), float.Parse(dirStr[1], CultureInfo.InvariantCulture), float.Parse(dirStr[2], CultureInfo.InvariantCulture));
                 }
                 catch (Exception ex)
                 {
@@ -177,7 +178,7 @@ namespace MetricsPanelPlugin
                 try
                 {
                     string[] posStr = segs[0].Split(':');
-                    Position = new Vector3F(float.Parse(posStr[0]), float.Parse(posStr[1]), float.Parse(posStr[2]));
+                    Position = new Vector3F(float.Parse(posStr[0], CultureInfo.InvariantCulture), float.Parse(posStr[1], CultureInfo.InvariantCulture), float.Parse(posStr[2], CultureInfo.InvariantCulture));
                 }
                 catch (Exception ex)
                 {
@@ -189,7 +190,7 @@ namespace MetricsPanelPlugin
                 try
                 {
                     string[] dirStr = segs[1].Split(':');
-                    Direction = new Vector3F(float.Parse(dirStr[0]), float.Parse(dirStr[1]), float.Parse(dirStr[2]));
+                    Direction = new Vector3F(float.Parse(dirStr[0], CultureInfo.InvariantCulture), float.Parse(dirStr[1], CultureInfo.InvariantCulture), float.Parse(dirStr[2], CultureInfo.InvariantCulture));
                 }
                 catch (Exception ex)
                 {

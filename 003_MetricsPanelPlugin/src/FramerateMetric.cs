@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using CSharpFramework;
@@ -50,7 +51,7 @@ namespace MetricsPanelPlugin
                 try
                 {
                     String[] coords = tokens[0].Split(':');
-                    Position = new Vector3F(float.Parse(coords[0]), float.Parse(coords[1]), float.Parse(coords[2]));
+                    Position = new Vector3F(float.Parse(coords[0], CultureInfo.InvariantCulture), float.Parse(coords[1], CultureInfo.InvariantCulture), float.Parse(coords[2], CultureInfo.InvariantCulture));
                 }
                 catch(Exception)
                 {
@@ -60,7 +61,7 @@ namespace MetricsPanelPlugin
                 {
                     // A missing rate field raises IndexOutOfRangeException here, which is reported
                     // as a frame-rate parse failure.
-                    FrameRate = float.Parse(tokens[1]);
+                    FrameRate = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {
@@ -144,9 +145,9 @@ namespace MetricsPanelPlugin
                 string[] pair = line.Split(',');
                 // Only the first two comma fields are used; "828.0:5120.0:216.0,60.5898,200"
                 // ignores the trailing 200.
-                float frameRate = float.Parse(pair[1]);
+                float frameRate = float.Parse(pair[1], CultureInfo.InvariantCulture);
                 string[] positionList = pair[0].Split(':');
-                Vector3F position = new Vector3F(float.Parse(positionList[0]), float.Parse(positionList[1]), float.Parse(positionList[2]));
+                Vector3F position = new Vector3F(float.Parse(positionList[0], CultureInfo.InvariantCulture), float.Parse(positionList[1], CultureInfo.InvariantCulture), float.Parse(positionList[2], CultureInfo.InvariantCulture));
 
                 Data.Add(new FrameRateData(position, frameRate));
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -120,7 +121,7 @@ namespace MetricsPanelPlugin
                     }
                     // A time that does not parse is not an error; the point keeps its default
                     // time.
-                    if (Single.TryParse(timeStr, out time))
+                    if (Single.TryParse(timeStr, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out time))
                     {
                         dataPoint.Time = time;
                     }

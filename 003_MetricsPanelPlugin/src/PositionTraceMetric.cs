@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -123,7 +124,7 @@ namespace MetricsPanelPlugin
                 String line = reader.ReadLine();
                 String[] lineTokens = line.Split(new char[] { ',' });
                 String[] posTokens = lineTokens[0].Split(new char[] { ':' });
-                float time = float.Parse(lineTokens[1]);
+                float time = float.Parse(lineTokens[1], CultureInfo.InvariantCulture);
 
                 if (firstPoint)
                 {
@@ -133,7 +134,7 @@ namespace MetricsPanelPlugin
 
                 mEndTime = time;
 
-                Data.Add(new PositionData(new Vector3F(float.Parse(posTokens[0]), float.Parse(posTokens[1]), float.Parse(posTokens[2])), time));
+                Data.Add(new PositionData(new Vector3F(float.Parse(posTokens[0], CultureInfo.InvariantCulture), float.Parse(posTokens[1], CultureInfo.InvariantCulture), float.Parse(posTokens[2], CultureInfo.InvariantCulture)), time));
             }
         }
 
@@ -201,7 +202,7 @@ namespace MetricsPanelPlugin
                 
                 try
                 {
-                    Time = float.Parse(tokens[1]);
+                    Time = float.Parse(tokens[1], CultureInfo.InvariantCulture);
                 }
                 catch (Exception)
                 {
@@ -211,7 +212,7 @@ namespace MetricsPanelPlugin
                 try
                 {
                     String[] componentTokens = tokens[0].Split(new char[] { ':' });
-                    Position = new Vector3F(float.Parse(componentTokens[0]), float.Parse(componentTokens[1]), float.Parse(componentTokens[2]));
+                    Position = new Vector3F(float.Parse(componentTokens[0], CultureInfo.InvariantCulture), float.Parse(componentTokens[1], CultureInfo.InvariantCulture), float.Parse(componentTokens[2], CultureInfo.InvariantCulture));
                 }
                 catch (Exception)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -135,6 +136,22 @@ namespace Editor.Tests.MetricsPanelPluginTests
                 Assert.StartsWith("Error parsing metrics data", Assert.Single(errors));
                 Assert.Null(host.Plugin.AddPlaythrough("run1", new MemoryStream(Encoding.ASCII.GetBytes(PluginFixture.Log)), true, out errors));
                 Assert.Equal(new[] { "run1" }, host.Plugin.LoadedPlaythroughs.Keys);
+
+                // A log's dot decimals read the same on a machine whose locale writes a comma.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Playthrough dotted = host.Add("dotted", "{\ntime: 1.5,\nframerateInfo: 100.5:200:0, 62.5\npositionInfo: 100.5:200:0,1.5\ncameraLookAtInfo: 100.5:200:0,0.5:0:0\n}\n");
+                    Assert.Equal(1.5f, dotted.Data[0].Time);
+                    Assert.Equal(62.5f, ((FramerateMetric.FrameRateData)dotted.Data[0].MetricList[0]).FrameRate);
+                    Assert.Equal(100.5f, ((PositionTraceMetric.PositionData)dotted.Data[0].MetricList[1]).Position.X);
+                    Assert.Equal(0.5f, ((CameraLookAtMetric.LookAtData)dotted.Data[0].MetricList[2]).Direction.X);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
             }
         }
 
@@ -288,23 +305,33 @@ namespace Editor.Tests.MetricsPanelPluginTests
         [Fact]
         public void EachMetricReadsItsLineFormat()
         {
-            var frameRate = new FramerateMetric();
-            frameRate.PopulateData(Lines("828.0:5120.0:216.0,60.5898,200", "1:2:3,30"));
-            Assert.Equal(new[] { 60.5898f, 30f }, frameRate.Data.Select(d => d.FrameRate));
-            Assert.Equal(5120f, frameRate.Data[0].Position.Y);
+            // The lines' dot decimals must read the same under a locale with a decimal comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var frameRate = new FramerateMetric();
+                frameRate.PopulateData(Lines("828.0:5120.0:216.0,60.5898,200", "1:2:3,30"));
+                Assert.Equal(new[] { 60.5898f, 30f }, frameRate.Data.Select(d => d.FrameRate));
+                Assert.Equal(5120f, frameRate.Data[0].Position.Y);
 
-            var position = new PositionTraceMetric();
-            position.PopulateData(Lines("1:2:3,2", "4:5:6,6"));
-            Assert.Equal(new[] { 2f, 6f }, new[] { position.mStartTime, position.mEndTime });
-            Assert.Equal(6f, position.Data[1].Position.Z);
+                var position = new PositionTraceMetric();
+                position.PopulateData(Lines("1:2:3,2", "4:5:6.5,6"));
+                Assert.Equal(new[] { 2f, 6f }, new[] { position.mStartTime, position.mEndTime });
+                Assert.Equal(6.5f, position.Data[1].Position.Z);
 
-            var lookAt = new CameraLookAtMetric();
-            lookAt.PopulateData(Lines("1:2:3,0:0:1"));
-            Assert.Equal(1f, lookAt.Data[0].Direction.Z);
+                var lookAt = new CameraLookAtMetric();
+                lookAt.PopulateData(Lines("1:2:3,0:0:0.5"));
+                Assert.Equal(0.5f, lookAt.Data[0].Direction.Z);
 
-            Assert.Throws<Exception>(() => new CameraLookAtMetric().PopulateData(Lines("1:2:x,0:0:1")));
-            Assert.Throws<FormatException>(() => new FramerateMetric().PopulateData(Lines("1:2:3,fast")));
-            Assert.Equal("Failed to parse position (1:2:x)", Assert.Throws<Exception>(() => new FramerateMetric.FrameRateData().Parse("1:2:x, 60")).Message);
+                Assert.Throws<Exception>(() => new CameraLookAtMetric().PopulateData(Lines("1:2:x,0:0:1")));
+                Assert.Throws<FormatException>(() => new FramerateMetric().PopulateData(Lines("1:2:3,fast")));
+                Assert.Equal("Failed to parse position (1:2:x)", Assert.Throws<Exception>(() => new FramerateMetric.FrameRateData().Parse("1:2:x, 60")).Message);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
