@@ -69,10 +69,9 @@ namespace MetricsPanelPlugin
         {
             for (int i = 0; i < Data.Count; i++)
             {
-                // t = i / Data.Count runs from 0 up to (Count - 1) / Count, never reaching 1. With
-                // 4 samples it takes 0, 0.25, 0.5 and 0.75, so the last arrow stops short of
-                // EndColor.
-                uint col = LerpColor(StartColor, EndColor, (float) i / Data.Count);
+                // t = i / (Count - 1) runs from 0 to 1, so the last arrow takes EndColor. With 4
+                // samples it takes 0, 1/3, 2/3 and 1; a single sample takes StartColor.
+                uint col = LerpColor(StartColor, EndColor, Data.Count > 1 ? (float) i / (Data.Count - 1) : 0);
                 Vector3F disNorm = Data[i].Direction;
                 // Direction is scaled without normalising, so the arrow is LineDistance units long
                 // only when the recorded direction has unit length. A zero direction gives an
@@ -134,7 +133,7 @@ namespace MetricsPanelPlugin
         }
 
         /// <summary>
-        /// Blends each channel separately; t = 0 gives startColor and t near 1 gives endColor. Each
+        /// Blends each channel separately; t = 0 gives startColor and t = 1 gives endColor. Each
         /// product is truncated to a byte before the two halves are added, so t = 0.5 with 255 and
         /// 255 gives 127 + 127 = 254.
         /// </summary>
@@ -194,7 +193,7 @@ namespace MetricsPanelPlugin
                 }
                 catch (Exception ex)
                 {
-                    throw new Exception("Failed to parse direction (" + segs[1] + ")");
+                    throw new Exception("Failed to parse direction (" + (segs.Length > 1 ? segs[1] : String.Empty) + ")");
                 }
             }
 

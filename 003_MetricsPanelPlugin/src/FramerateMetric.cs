@@ -65,7 +65,7 @@ namespace MetricsPanelPlugin
                 }
                 catch (Exception)
                 {
-                    throw new Exception("Failed to parse frame rate " + tokens[1]);
+                    throw new Exception("Failed to parse frame rate " + (tokens.Length > 1 ? tokens[1] : String.Empty));
                 }
             }
 

@@ -95,15 +95,15 @@ namespace MetricsPanelPlugin
 
         public override void Render(Object sender, EventArgs e, VisionViewBase view)
         {
-            // When all points share one time, difference is zero and t becomes NaN or infinite,
-            // which gives an undefined colour.
+            // When all points share one time, difference is zero and every point takes the start
+            // colour.
             float difference = mEndTime - mStartTime;
 
             foreach (var point in Data)
             {
                 // t runs from 0 at the first time to 1 at the last, for example times 2 to 6 give
                 // point 4 a t of 0.5.
-                uint color = LerpColor(mStartColor, mEndColor, (point.Time - mStartTime) / difference);
+                uint color = LerpColor(mStartColor, mEndColor, difference == 0 ? 0 : (point.Time - mStartTime) / difference);
 
                 view.RenderCross(point.Position, 25.0f, color, 10.0f);
             }
@@ -206,7 +206,7 @@ namespace MetricsPanelPlugin
                 }
                 catch (Exception)
                 {
-                    throw new Exception("Failed to parse time " + tokens[1]);
+                    throw new Exception("Failed to parse time " + (tokens.Length > 1 ? tokens[1] : String.Empty));
                 }
 
                 try
