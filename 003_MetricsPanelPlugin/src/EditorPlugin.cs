@@ -25,6 +25,9 @@ namespace MetricsPanelPlugin {
 		public Dictionary<Type, Boolean> RenderedMetrics;
 		
 		private MetricsPanel mPanel;
+		// A serializer made with extra types builds a new assembly each time, so one is kept for
+		// every save and load.
+		private static XmlSerializer mPlaythroughSerializer;
 		private ToolStripButton mToolbarButton;
 		
 		public Dictionary<string, Playthrough> LoadedPlaythroughs { get; set; }
@@ -157,7 +160,7 @@ namespace MetricsPanelPlugin {
 			
 			// Only the metric classes (first entry of each array) are passed as extra types, so
 			// the serializer can write the concrete metric subclasses held by each playthrough.
-			XmlSerializer xmlSerial = new XmlSerializer(typeof(List<Playthrough>), MetricsPanelPlugin.EditorPlugin.MetricTypes.Values.Select(v => v.First()).ToArray());			
+			XmlSerializer xmlSerial = mPlaythroughSerializer ?? (mPlaythroughSerializer = new XmlSerializer(typeof(List<Playthrough>), MetricsPanelPlugin.EditorPlugin.MetricTypes.Values.Select(v => v.First()).ToArray()));			
 			MemoryStream memStream = new MemoryStream();
 			xmlSerial.Serialize(memStream, this.LoadedPlaythroughs.Values.ToList<Playthrough>());
 						
@@ -170,7 +173,7 @@ namespace MetricsPanelPlugin {
 			exceptions = new List<String>();
 			
 			MemoryStream memStream = new MemoryStream(buffer);
-			XmlSerializer xmlSerial = new XmlSerializer(typeof(List<Playthrough>), MetricsPanelPlugin.EditorPlugin.MetricTypes.Values.Select(v => v.First()).ToArray());			
+			XmlSerializer xmlSerial = mPlaythroughSerializer ?? (mPlaythroughSerializer = new XmlSerializer(typeof(List<Playthrough>), MetricsPanelPlugin.EditorPlugin.MetricTypes.Values.Select(v => v.First()).ToArray()));			
 			XmlReader xmlReader = XmlReader.Create(memStream, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
 			
 			// A malformed buffer throws here, before any playthrough is added; only
