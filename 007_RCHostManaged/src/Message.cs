@@ -69,6 +69,11 @@ namespace RCHostManaged
 
         public override bool Equals(Object obj)
         {
+            if( obj == null )
+            {
+                return false;
+            }
+
             if( obj.GetType() == typeof(MessageType) )
             {
                 MessageType Message = (MessageType)obj;
@@ -152,7 +157,7 @@ namespace RCHostManaged
                         int Size = 0;
                         byte[] Bytes = Reader.ReadBytes(4);
 
-                        if( Bytes != null && Bytes.Length == 0 )
+                        if( Bytes != null && Bytes.Length < 4 )
                         {
                             throw new IOException();
                         }
@@ -161,7 +166,7 @@ namespace RCHostManaged
 
                         Bytes = Reader.ReadBytes(4);
 
-                        if( Bytes != null && Bytes.Length == 0 )
+                        if( Bytes != null && Bytes.Length < 4 )
                         {
                             throw new IOException();
                         }
@@ -249,7 +254,7 @@ namespace RCHostManaged
 
                     if( Read <= 0 )
                     {
-                        break;
+                        throw new IOException();
                     }
 
                     Buffer.Write(Chunk, 0, Read);

@@ -87,8 +87,8 @@ namespace RCHostManaged
                 return false;
             }
             
-            // Now read a string using the length
-            String = Encoding.ASCII.GetString(_Message.Content, _ContentPosition, Length);
+            // Now read a string using the length, which counts the zero terminator at its end
+            String = Encoding.ASCII.GetString(_Message.Content, _ContentPosition, Length - 1);
             _ContentPosition += Length;
             return true;
         }

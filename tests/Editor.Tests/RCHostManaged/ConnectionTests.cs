@@ -40,7 +40,7 @@ namespace Editor.Tests.RCHostManagedTests
             Assert.True(reader.ReadInt(ref value));
             Assert.True(reader.ReadString(ref text));
             Assert.Equal(42, value);
-            Assert.Equal("abc\0", text);
+            Assert.Equal("abc", text);
             Assert.False(reader.ReadInt(ref value));
             a.Close();
             b.Close();
@@ -59,6 +59,13 @@ namespace Editor.Tests.RCHostManagedTests
             Assert.Equal("HELO", new MessageType(new MessageType("HELO").IntValue).StringValue);
 
             SocketPair(out Socket a, out Socket b);
+            a.Close();
+            Assert.Throws<IOException>(() => new Message(b));
+            b.Close();
+
+            // a peer that closes before sending all the content its header announces
+            SocketPair(out a, out b);
+            a.Send(new byte[] { 0x54, 0x45, 0x53, 0x54, 0, 0, 0, 10, 1, 2, 3 });
             a.Close();
             Assert.Throws<IOException>(() => new Message(b));
             b.Close();
