@@ -16,6 +16,8 @@ namespace RCHostManaged
         {
             // Find the path to the target list
             _TargetListSavePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Pririvia" + Path.DirectorySeparatorChar + "Targets.xml");
+            // The folder may not exist yet on a new profile; without it no save could succeed.
+            Directory.CreateDirectory(Path.GetDirectoryName(_TargetListSavePath));
             // The result is ignored, so a missing or unreadable file just means no targets at
             // start.
             LoadTargetList(_TargetListSavePath);
@@ -138,9 +140,10 @@ namespace RCHostManaged
 
                 // We'll be inserting into our targets, so clear it here
                 XmlNode RootNode = Doc.SelectSingleNode("//targets");
-                // The list is cleared before the loop. If the file has no targets element, the
-                // loop throws, the outer catch returns false and the list stays empty.
+                // The list and its default are cleared before the loop. If the file has no targets
+                // element, the loop throws, the outer catch returns false and the list stays empty.
                 _Targets.Clear();
+                _DefaultTarget = null;
 
                 // Now iterate through our root nodes child nodes
                 foreach (XmlNode TargetNode in RootNode.ChildNodes)

@@ -74,7 +74,11 @@ namespace RCHostManaged
 
             if( DialogResult == DialogResult.OK )
             {
-                _TargetManager.LoadTargetList(openFileDialog.FileName);
+                // SetDefault saves the imported list, with its default, to the manager's own file.
+                if( _TargetManager.LoadTargetList(openFileDialog.FileName) )
+                {
+                    _TargetManager.SetDefault(_TargetManager.DefaultTarget);
+                }
 
                 ReloadTargets();
                 UpdateMenuAndToolbar();
@@ -89,7 +93,10 @@ namespace RCHostManaged
 
             if( DialogResult == DialogResult.OK )
             {
-                _TargetManager.SaveTargetList(saveFileDialog.FileName);
+                if( !_TargetManager.SaveTargetList(saveFileDialog.FileName) )
+                {
+                    MessageBox.Show("The target list could not be saved to " + saveFileDialog.FileName + ".", "Export failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
 
             return;

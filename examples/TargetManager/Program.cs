@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Windows.Forms;
 using RCHostManaged;
 using Message = RCHostManaged.Message;
@@ -15,8 +14,6 @@ namespace TargetManagerExample
         [STAThread]
         static int Main(string[] args)
         {
-            // The target list lives in Pririvia/Targets.xml; making the folder is the host's part.
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Pririvia"));
             string identifier = args.Length > 0 ? args[0] : Environment.MachineName;
 
             Target target;
@@ -47,7 +44,7 @@ namespace TargetManagerExample
                 Message reply = connection.Receive();
                 string text = null;
                 new MessageContentReader(reply).ReadString(ref text);
-                Console.WriteLine("Received " + reply.Type + ": " + text.TrimEnd('\0'));
+                Console.WriteLine("Received " + reply.Type + ": " + text);
                 connection.Close();
                 return 0;
             }

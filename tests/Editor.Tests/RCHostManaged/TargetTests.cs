@@ -18,6 +18,21 @@ namespace Editor.Tests.RCHostManagedTests
             return path;
         }
 
+        // Runs with the application data folder in a new, empty profile.
+        public static void InNewProfile(Action action)
+        {
+            string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "profile-" + Guid.NewGuid())).FullName);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            }
+        }
+
         static TargetManager ManagerWith(params Target[] targets)
         {
             var manager = new TargetManager();
@@ -39,6 +54,13 @@ namespace Editor.Tests.RCHostManagedTests
             Assert.True(loaded.LoadTargetList(path));
             Assert.Equal(new[] { "host-one:4223 (first)", "10.0.0.2:5000 (second)" }, loaded.Targets.Select(t => t.ToString()));
             Assert.Equal("second", loaded.DefaultTarget.Description);
+
+            // a new profile has no folder for the list yet; the target is still there at the next start
+            InNewProfile(() =>
+            {
+                new TargetManager().Add(new Target("dev", "127.0.0.1", 4223));
+                Assert.Equal("127.0.0.1:4223 (dev)", new TargetManager().DefaultTarget?.ToString());
+            });
         }
 
         [Fact]
@@ -95,6 +117,30 @@ namespace Editor.Tests.RCHostManagedTests
                 Assert.Null(dialog.SelectedTarget);
                 Assert.False(Field<ToolStripButton>(dialog, "toolStripButtonRemoveTarget").Enabled);
             }
+        }
+
+        [Fact]
+        public void ImportedListIsKeptForTheNextStart()
+        {
+            string list = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(list, "<targets><target hostname=\"host-a\" port=\"4223\" description=\"one\" default=\"True\"/></targets>");
+            TargetListTests.InNewProfile(() =>
+            {
+                using (var dialog = new TargetManagerDialog(new TargetManager()))
+                {
+                    Field<OpenFileDialog>(dialog, "openFileDialog").FileName = list;
+                    var opener = new Timer { Interval = 100 };
+                    opener.Tick += (s, e) =>
+                    {
+                        foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != dialog && f.AcceptButton != null).ToList())
+                            open.AcceptButton.PerformClick();
+                    };
+                    opener.Start();
+                    typeof(TargetManagerDialog).GetMethod("ImportTargetList", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, null);
+                    opener.Stop();
+                }
+                Assert.Equal("host-a:4223 (one)", new TargetManager().DefaultTarget?.ToString());
+            });
         }
 
         [Fact]
