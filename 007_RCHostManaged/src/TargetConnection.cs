@@ -101,6 +101,7 @@ namespace RCHostManaged
             }
             catch (SocketException)
             {
+                _Socket?.Close();
                 return false;
             }
 
@@ -123,6 +124,7 @@ namespace RCHostManaged
                 // Only FAIL is rejected; any other reply counts as accepted.
                 if (AcceptedMsg.Type.Equals("FAIL"))
                 {
+                    _Socket.Close();
                     throw new InvalidOperationException("Got fail message from target!");
                 }
             }
