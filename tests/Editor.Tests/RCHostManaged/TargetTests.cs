@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Editor.Tests.RCHostManagedTests
 {
+    [Collection("Application data")] // InNewProfile changes the folder for the whole process
     public class TargetListTests
     {
         static string TempFile(string text = null)
@@ -90,6 +91,7 @@ namespace Editor.Tests.RCHostManagedTests
         }
     }
 
+    [Collection("Application data")] // InNewProfile changes the folder for the whole process
     public class DialogTests
     {
         static T Field<T>(object owner, string name)
