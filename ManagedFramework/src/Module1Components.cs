@@ -3,7 +3,7 @@ internal partial class Module1
     /// <summary>
     /// A component ID to its ID string in the engine's string table.
     /// </summary>
-    internal static unsafe byte* ahw(int iID)
+    internal static unsafe byte* GetComponentIDString(int iID)
     {
         return (byte*)IVObjectComponent.GetIDString(iID);
     }

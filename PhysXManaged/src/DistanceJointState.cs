@@ -86,12 +86,12 @@ namespace PhysXManaged
 			if ( m_bSpringy )
 			{
 				// double beam
-				Module1.fb(pRenderer, startPos, endPos);
+				Module1.DrawDoubleBeam(pRenderer, startPos, endPos);
 			}
 			else
 			{
 				// single beam
-				Module1.fc(pRenderer, startPos, endPos);
+				Module1.DrawBeam(pRenderer, startPos, endPos);
 			}
 		}
 
@@ -129,12 +129,9 @@ namespace PhysXManaged
 			// turns all three on.
 			m_fMaxDistance = *((float*)((byte*)nativeDesc + 116));
 			m_fMinDistance = *((float*)((byte*)nativeDesc + 120));
-			int num2 = ((*((int*)((byte*)nativeDesc + 136)) >> 1) & 1);
-			m_bMinDistanceEnabled = num2 != 0;
-			num2 = *((int*)((byte*)nativeDesc + 136)) & 1;
-			m_bMaxDistanceEnabled = num2 != 0;
-			num2 = (*((int*)((byte*)nativeDesc + 136)) >> 2) & 1;
-			m_bSpringy = num2 != 0;
+			m_bMinDistanceEnabled = ((*((int*)((byte*)nativeDesc + 136)) >> 1) & 1) != 0;
+			m_bMaxDistanceEnabled = (*((int*)((byte*)nativeDesc + 136)) & 1) != 0;
+			m_bSpringy = ((*((int*)((byte*)nativeDesc + 136)) >> 2) & 1) != 0;
 			m_fSpringCoefficient = *((float*)((byte*)nativeDesc + 124));
 			m_fSpringDamper = *((float*)((byte*)nativeDesc + 128));
 		}

@@ -167,7 +167,7 @@ namespace PhysXManaged
 			// The native joint object is not passed at its own address but 8 bytes past m_pJoint;
 			// export depends on that offset matching the native layout.
 			vPhysXJoint *pNative = (m_pJoint != null) ? (vPhysXJoint*)((byte*)m_pJoint + 8) : null;
-			Module1.hs((VArchive*)archive, (VTypedObject*)pNative);
+			Module1.WriteObjectToArchive((VArchive*)archive, (VTypedObject*)pNative);
 			return true;
 		}
 
@@ -322,13 +322,13 @@ namespace PhysXManaged
 				{
 					if (jointState.BreakableSettings.IsBreakable == true)
 					{
-						Module1.hi(pJoint, true, jointState.BreakableSettings.MaxForce, jointState.BreakableSettings.MaxTorque);
+						Module1.SetJointBreakable(pJoint, true, jointState.BreakableSettings.MaxForce, jointState.BreakableSettings.MaxTorque);
 					}
 					else
 					{
 						// A non-breakable joint is sent zero force and torque together with the
 						// false flag, so the stored MaxForce and MaxTorque are not passed on.
-						Module1.hi(pJoint, false, 0.0f, 0.0f);
+						Module1.SetJointBreakable(pJoint, false, 0.0f, 0.0f);
 					}
 				}
 			}

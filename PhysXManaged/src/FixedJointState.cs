@@ -27,7 +27,7 @@ namespace PhysXManaged
 		public unsafe override void Visualize(IVRenderInterface* pRenderer, VVertex3f* startPos, VVertex3f* endPos, VVertex3f* jointPos, VVertex3f* jointDir)
 		{
 			// vertical beam
-			Module1.fc(pRenderer, startPos, endPos);
+			Module1.DrawBeam(pRenderer, startPos, endPos);
 		}
 
 		#region ISerializable Members

@@ -11,12 +11,12 @@ namespace PhysXManaged
 		{
 			// Both entry points hand the same engine plugin object to Module1; init and deinit are
 			// meant to be called as a pair.
-			Module1.hg(Module1.GetEnginePlugin_vPhysX());
+			Module1.InitEnginePlugin(Module1.GetEnginePlugin_vPhysX());
 		}
 
 		public static unsafe void DeInitManagedModule()
 		{
-			Module1.hf(Module1.GetEnginePlugin_vPhysX());
+			Module1.DeInitEnginePlugin(Module1.GetEnginePlugin_vPhysX());
 		}
 	}
 }

@@ -19,22 +19,22 @@ namespace PhysXManaged
 			return g_pPhysXPlugin;
 		}
 
-		public static unsafe void hg(IVisPlugin_cl* pPlugin)
+		public static unsafe void InitEnginePlugin(IVisPlugin_cl* pPlugin)
 		{
 			pPlugin->InitEnginePlugin();
 		}
 
-		public static unsafe void hf(IVisPlugin_cl* pPlugin)
+		public static unsafe void DeInitEnginePlugin(IVisPlugin_cl* pPlugin)
 		{
 			pPlugin->DeInitEnginePlugin();
 		}
 
-		public static unsafe void hi(vPhysXJoint* pJoint, bool bBreakable, float fMaxForce, float fMaxTorque)
+		public static unsafe void SetJointBreakable(vPhysXJoint* pJoint, bool bBreakable, float fMaxForce, float fMaxTorque)
 		{
 			pJoint->SetBreakable(bBreakable, fMaxForce, fMaxTorque);
 		}
 
-		public static unsafe void hs(VArchive* pArchive, VTypedObject* pObject)
+		public static unsafe void WriteObjectToArchive(VArchive* pArchive, VTypedObject* pObject)
 		{
 			pArchive->WriteObject(pObject);
 		}
@@ -42,7 +42,7 @@ namespace PhysXManaged
 		/// <summary>
 		/// Two beams side by side.
 		/// </summary>
-		public static unsafe void fb(IVRenderInterface* pRenderer, VVertex3f* pStart, VVertex3f* pEnd)
+		public static unsafe void DrawDoubleBeam(IVRenderInterface* pRenderer, VVertex3f* pStart, VVertex3f* pEnd)
 		{
 			DrawOffsetBeam(pRenderer, pStart, pEnd, 1.0f);
 			DrawOffsetBeam(pRenderer, pStart, pEnd, -1.0f);
@@ -51,7 +51,7 @@ namespace PhysXManaged
 		/// <summary>
 		/// One beam from start to end.
 		/// </summary>
-		public static unsafe void fc(IVRenderInterface* pRenderer, VVertex3f* pStart, VVertex3f* pEnd)
+		public static unsafe void DrawBeam(IVRenderInterface* pRenderer, VVertex3f* pStart, VVertex3f* pEnd)
 		{
 			pRenderer->DrawLine(pStart, pEnd, g_BeamColor);
 		}
@@ -59,9 +59,9 @@ namespace PhysXManaged
 		/// <summary>
 		/// The double beam closed at both ends, as a rail the joint slides along.
 		/// </summary>
-		public static unsafe void fd(IVRenderInterface* pRenderer, VVertex3f* pStart, VVertex3f* pEnd)
+		public static unsafe void DrawRail(IVRenderInterface* pRenderer, VVertex3f* pStart, VVertex3f* pEnd)
 		{
-			fb(pRenderer, pStart, pEnd);
+			DrawDoubleBeam(pRenderer, pStart, pEnd);
 			VHelpers.Line(pRenderer, Offset(pStart, pEnd, pStart, 1.0f), Offset(pStart, pEnd, pStart, -1.0f), g_BeamColor);
 			VHelpers.Line(pRenderer, Offset(pStart, pEnd, pEnd, 1.0f), Offset(pStart, pEnd, pEnd, -1.0f), g_BeamColor);
 		}

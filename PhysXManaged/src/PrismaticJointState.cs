@@ -26,7 +26,7 @@ namespace PhysXManaged
 		/// </summary>
 		public unsafe override void Visualize(IVRenderInterface* pRenderer, VVertex3f* startPos, VVertex3f* endPos, VVertex3f* jointPos, VVertex3f* jointDir)
 		{
-			Module1.fd(pRenderer, startPos, endPos);
+			Module1.DrawRail(pRenderer, startPos, endPos);
 		}
 
 		#region ISerializable Members

@@ -433,7 +433,7 @@ namespace ManagedFramework
 				{
 					continue;
 				}
-				string id = new string((sbyte*)Module1.ahw(pComponent->m_iComponentID));
+				string id = new string((sbyte*)Module1.GetComponentIDString(pComponent->m_iComponentID));
 				if (bAddMissing && !pCollection.Exists(link => link.PrimaryStringId == id))
 				{
 					pCollection.Add(bSource ? (ShapeLink)new LinkSource(pOwner, id) : new LinkTarget(pOwner, id));

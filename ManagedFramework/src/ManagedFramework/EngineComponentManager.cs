@@ -45,7 +45,7 @@ namespace ManagedFramework
 				// component's id at offset 68.
 				if (component.IDString == null)
 				{
-					str = Module1.ahw(*(int*)((nint)pNativeComponent + 68));
+					str = Module1.GetComponentIDString(*(int*)((nint)pNativeComponent + 68));
 					component.IDString = new string((sbyte*)str);
 				}
 				
