@@ -5,7 +5,7 @@ namespace ManagedBase
     /// </summary>
     internal static class Managed
     {
-        public static void _manBridged_ManagedBase_ManagedBase_IRCSProvider_OnActivate(bool bActive)
+        public static void OnRCSProviderActivate(bool bActive)
         {
             VisUIDC.IVRevisionControlSystem.ProviderActive = bActive;
         }

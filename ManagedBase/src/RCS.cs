@@ -98,7 +98,7 @@ namespace ManagedBase
                 SetInstance(null);
             }
 
-            Managed._manBridged_ManagedBase_ManagedBase_IRCSProvider_OnActivate(bActive);
+            Managed.OnRCSProviderActivate(bActive);
         }
 
         /// <summary>

@@ -1,9 +1,9 @@
-namespace ParticleManaged.Native.__Wrappers_Particle
+namespace ParticleManaged
 {
 	/// <summary>
 	/// Native helpers of the particle preview.
 	/// </summary>
-	internal static class __NotManaged
+	internal static class NativePreview
 	{
 		/// <summary>
 		/// Whether the preview always plays; new preview instances take it too.

@@ -78,7 +78,7 @@ namespace ParticleManaged
 		/// <param name="bLooped"></param>
 		public static void SetLooped([MarshalAs(UnmanagedType.U1)]bool bLooped) 
 		{
-			Native.__Wrappers_Particle.__NotManaged.SetParticleFXLooped(bLooped);
+			NativePreview.SetParticleFXLooped(bLooped);
 		}
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace ParticleManaged
 		public static unsafe int  GetResourceCount()
 		{
 			// The particle manager is passed as its resource manager base to count its resources.
-			return ParticleManaged.Native.__Wrappers_Particle.__NotManaged.GetSceneResourceCount((VResourceManager*)VisParticleManager_cl.GlobalManager());
+			return NativePreview.GetSceneResourceCount((VResourceManager*)VisParticleManager_cl.GlobalManager());
 		}
 
 		/// <summary>
@@ -117,7 +117,7 @@ namespace ParticleManaged
 		{
 			RemoveParticleFXInstance();
 			g_pParticleFXInstance = pFX->CreateParticleEffectInstance();
-			g_pParticleFXInstance->m_bLooped = Native.__Wrappers_Particle.__NotManaged.g_bLooped;
+			g_pParticleFXInstance->m_bLooped = NativePreview.g_bLooped;
 		}
 
 		#region static members
