@@ -31,87 +31,35 @@ namespace ManagedFramework
 
 		public static unsafe void Matrix3FToVisMatrix3x3(VisMatrix3x3_cl* dest, ref Matrix3F pSrc)
 		{
-			float m11;
-			float m12;
-			float m13;
-			float m21;
-			float m22;
-			float m23;
-			float m31;
-			float m32;
-			float m33;
-			
-			m11 = pSrc.M11;
-			m12 = pSrc.M12;
-			m13 = pSrc.M13;
-			m21 = pSrc.M21;
-			m22 = pSrc.M22;
-			m23 = pSrc.M23;
-			m31 = pSrc.M31;
-			m32 = pSrc.M32;
-			m33 = pSrc.M33;
-			*(float*)dest = m11;
-			*(float*)((nint)dest + 4) = m12;
-			*(float*)((nint)dest + 8) = m13;
-			*(float*)((nint)dest + 12) = m21;
-			*(float*)((nint)dest + 16) = m22;
-			*(float*)((nint)dest + 20) = m23;
-			*(float*)((nint)dest + 24) = m31;
-			*(float*)((nint)dest + 28) = m32;
-			*(float*)((nint)dest + 32) = m33;
+			*(float*)dest = pSrc.M11;
+			*(float*)((nint)dest + 4) = pSrc.M12;
+			*(float*)((nint)dest + 8) = pSrc.M13;
+			*(float*)((nint)dest + 12) = pSrc.M21;
+			*(float*)((nint)dest + 16) = pSrc.M22;
+			*(float*)((nint)dest + 20) = pSrc.M23;
+			*(float*)((nint)dest + 24) = pSrc.M31;
+			*(float*)((nint)dest + 28) = pSrc.M32;
+			*(float*)((nint)dest + 32) = pSrc.M33;
 		}
 
 		public static unsafe void Matrix4FToVisMatrix4x4(VisMatrix4x4_cl* dest, ref Matrix4F pSrc)
 		{
-			float m11;
-			float m12;
-			float m13;
-			float m14;
-			float m21;
-			float m22;
-			float m23;
-			float m24;
-			float m31;
-			float m32;
-			float m33;
-			float m34;
-			float m41;
-			float m42;
-			float m43;
-			float m44;
-			
-			m11 = pSrc.M11;
-			m12 = pSrc.M12;
-			m13 = pSrc.M13;
-			m14 = pSrc.M14;
-			m21 = pSrc.M21;
-			m22 = pSrc.M22;
-			m23 = pSrc.M23;
-			m24 = pSrc.M24;
-			m31 = pSrc.M31;
-			m32 = pSrc.M32;
-			m33 = pSrc.M33;
-			m34 = pSrc.M34;
-			m41 = pSrc.M41;
-			m42 = pSrc.M42;
-			m43 = pSrc.M43;
-			m44 = pSrc.M44;
-			*(float*)dest = m11;
-			*(float*)((nint)dest + 4) = m12;
-			*(float*)((nint)dest + 8) = m13;
-			*(float*)((nint)dest + 12) = m14;
-			*(float*)((nint)dest + 16) = m21;
-			*(float*)((nint)dest + 20) = m22;
-			*(float*)((nint)dest + 24) = m23;
-			*(float*)((nint)dest + 28) = m24;
-			*(float*)((nint)dest + 32) = m31;
-			*(float*)((nint)dest + 36) = m32;
-			*(float*)((nint)dest + 40) = m33;
-			*(float*)((nint)dest + 44) = m34;
-			*(float*)((nint)dest + 48) = m41;
-			*(float*)((nint)dest + 52) = m42;
-			*(float*)((nint)dest + 56) = m43;
-			*(float*)((nint)dest + 60) = m44;
+			*(float*)dest = pSrc.M11;
+			*(float*)((nint)dest + 4) = pSrc.M12;
+			*(float*)((nint)dest + 8) = pSrc.M13;
+			*(float*)((nint)dest + 12) = pSrc.M14;
+			*(float*)((nint)dest + 16) = pSrc.M21;
+			*(float*)((nint)dest + 20) = pSrc.M22;
+			*(float*)((nint)dest + 24) = pSrc.M23;
+			*(float*)((nint)dest + 28) = pSrc.M24;
+			*(float*)((nint)dest + 32) = pSrc.M31;
+			*(float*)((nint)dest + 36) = pSrc.M32;
+			*(float*)((nint)dest + 40) = pSrc.M33;
+			*(float*)((nint)dest + 44) = pSrc.M34;
+			*(float*)((nint)dest + 48) = pSrc.M41;
+			*(float*)((nint)dest + 52) = pSrc.M42;
+			*(float*)((nint)dest + 56) = pSrc.M43;
+			*(float*)((nint)dest + 60) = pSrc.M44;
 		}
 
 		/// <summary>
@@ -120,36 +68,19 @@ namespace ManagedFramework
 		/// </summary>
 		public static unsafe VisBoundingBox_cl* BoundingBoxToVBoundingBox(VisBoundingBox_cl* dest, BoundingBox box)
 		{
-			VisVector_cl* maxVector;
-			VisBoundingBox_cl* maxPart;
-			float x1;
-			float y1;
-			float z1;
-			float x2;
-			float y2;
-			float z2;
-			
 			if (!object.ReferenceEquals(box, null) && box.Valid)
 			{
-				x1 = box.X1;
-				y1 = box.Y1;
-				z1 = box.Z1;
-				x2 = box.X2;
-				y2 = box.Y2;
-				z2 = box.Z2;
 				*(float*)((nint)dest + 12) = 1F;
-				maxPart = (VisBoundingBox_cl*)((nint)dest + 16);
-				maxVector = (VisVector_cl*)maxPart;
-				*(float*)((nint)maxVector + 8) = 0F;
-				*(float*)((nint)maxVector + 4) = 0F;
-				*(float*)maxVector = 0F;
-				*(float*)((nint)maxVector + 12) = 1F;
-				*(float*)dest = x1;
-				*(float*)((nint)dest + 4) = y1;
-				*(float*)((nint)dest + 8) = z1;
-				*(float*)maxPart = x2;
-				*(float*)((nint)dest + 20) = y2;
-				*(float*)((nint)dest + 24) = z2;
+				*(float*)((nint)dest + 16 + 8) = 0F;
+				*(float*)((nint)dest + 16 + 4) = 0F;
+				*(float*)((nint)dest + 16) = 0F;
+				*(float*)((nint)dest + 16 + 12) = 1F;
+				*(float*)dest = box.X1;
+				*(float*)((nint)dest + 4) = box.Y1;
+				*(float*)((nint)dest + 8) = box.Z1;
+				*(float*)((nint)dest + 16) = box.X2;
+				*(float*)((nint)dest + 20) = box.Y2;
+				*(float*)((nint)dest + 24) = box.Z2;
 				return dest;
 			}
 			*(float*)dest = float.MaxValue;
@@ -178,14 +109,12 @@ namespace ManagedFramework
 
 		public unsafe static ShaderEffectConfig GetShaderEffectConfig(VShaderEffectLib* pLib, VShaderEffectResource* pResource, VCompiledEffect* pSourceFX)
 		{
-			ShaderEffectConfig pTemp;
-			
 			// With no source effect there is nothing to describe, so null is returned.
 			if (pSourceFX == null)
 			{
 				return null;
 			}
-			pTemp = new ShaderEffectConfig(null);
+			ShaderEffectConfig pTemp = new ShaderEffectConfig(null);
 			ConversionUtils.UpdateShaderEffectConfig(pLib, pResource, pSourceFX, pTemp);
 			return pTemp;
 		}
@@ -211,36 +140,32 @@ namespace ManagedFramework
 		public unsafe static DynamicPropertyType ConvertVariable(VisVariable_cl* pNativeVar)
 		{
 			DynamicPropertyType prop;
-			System.Type type;
-			int eType;
-			eType = *(int*)((nint)pNativeVar + 32);
+			int eType = pNativeVar->m_eType;
 			// Type 3 is built as an engine enum. Any other type with no managed equivalent returns
 			// null and gets no property.
 			if (eType != 3)
 			{
-				type = ConversionUtils.ConvertType(eType);
-				if (object.ReferenceEquals(type, null))
+				System.Type type = ConversionUtils.ConvertType(eType);
+				if (type == null)
 				{
 					return null;
 				}
 
-				object engineStringFromObject;
-				// The default value string at offset 36 is parsed into the target type. The name
-				// is at offset 0 and the description string at offset 40.
-				engineStringFromObject = SerializationHelper.GetObjectFromStringData(type, new string((sbyte*)*(int*)((nint)pNativeVar + 36)));
-				prop = new DynamicPropertyType(new string((sbyte*)pNativeVar), type, engineStringFromObject, new string((sbyte*)*(int*)((nint)pNativeVar + 40)));
+				// The default value string is parsed into the target type. The name is at the
+				// start of the variable.
+				object defaultValue = SerializationHelper.GetObjectFromStringData(type, new string((sbyte*)pNativeVar->m_szDefaultValue));
+				prop = new DynamicPropertyType(new string((sbyte*)pNativeVar), type, defaultValue, new string((sbyte*)pNativeVar->m_szDescription));
 			}
 			else
 			{
 				prop = ConversionUtils.CreateEngineEnumType(pNativeVar);
 			}
-			uint category = (uint)*(int*)((nint)pNativeVar + 44);
-			// The category pointer at offset 44 is optional, and zero means no category attribute.
-			if (category != 0)
+			// The category pointer is optional, and zero means no category attribute.
+			if (pNativeVar->m_szCategory != 0)
 			{
-				prop.AddCategoryAttribute(new string((sbyte*)category));
+				prop.AddCategoryAttribute(new string((sbyte*)pNativeVar->m_szCategory));
 			}
-			ConversionUtils.AddTypeSpecificAttributesOLD(eType, prop, *(int*)((nint)pNativeVar + 64), *(int*)((nint)pNativeVar + 48));
+			ConversionUtils.AddTypeSpecificAttributesOLD(eType, prop, pNativeVar->m_iHints, pNativeVar->m_szEditorHints);
 			return prop;
 		}
 
@@ -261,8 +186,7 @@ namespace ManagedFramework
 			{
 				for (int index = 0; index < pProperties.Properties.Count; index++)
 				{
-					DynamicProperty prop;
-					prop = (DynamicProperty)pProperties.Properties[index];
+					DynamicProperty prop = (DynamicProperty)pProperties.Properties[index];
 					// Null entries are skipped. Each property is written by its type name as an
 					// engine string.
 					if (!object.ReferenceEquals(prop, null))
@@ -451,7 +375,7 @@ namespace ManagedFramework
 			{
 				EditorManager.ShapeComponentManager.CreateNativeComponent(component);
 			}
-			return (IVObjectComponent*)((void*)component.NativePtr);
+			return (IVObjectComponent*)component.NativePtr;
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -484,7 +408,7 @@ namespace ManagedFramework
 		{
 			if (pObject != null && component.NativePtr != IntPtr.Zero)
 			{
-				pObject->RemoveComponent((IVObjectComponent*)((void*)component.NativePtr));
+				pObject->RemoveComponent((IVObjectComponent*)component.NativePtr);
 			}
 		}
 	}

@@ -30,25 +30,18 @@ namespace ManagedFramework
 		/// </summary>
 		public unsafe override void CreateNativeComponent(ShapeComponent component)
 		{
-			IVObjectComponent* pNativeComponent;
-			System.IntPtr nativePtr;
-
-			System.Diagnostics.Debug.Assert((IVObjectComponent*)((void*)component.NativePtr) == null);
-			pNativeComponent = CreateNativeComponent(component.CollectionType.UniqueName);
+			System.Diagnostics.Debug.Assert(component.NativePtr == IntPtr.Zero);
+			IVObjectComponent* pNativeComponent = CreateNativeComponent(component.CollectionType.UniqueName);
 			if (pNativeComponent != null)
 			{
-				byte* str;
-				
-				nativePtr = (IntPtr)((void*)pNativeComponent);
-				component.NativePtr = nativePtr;
+				component.NativePtr = (IntPtr)pNativeComponent;
 				// An existing IDString is kept. Only a null one is filled from the native
-				// component's id at offset 68.
+				// component's id.
 				if (component.IDString == null)
 				{
-					str = Module1.GetComponentIDString(*(int*)((nint)pNativeComponent + 68));
-					component.IDString = new string((sbyte*)str);
+					component.IDString = new string((sbyte*)Module1.GetComponentIDString(pNativeComponent->m_iComponentID));
 				}
-				
+
 				// Properties are pushed only after NativePtr is set, because the push goes through
 				// that pointer.
 				SetNativeComponentProperty(component, null);
@@ -57,12 +50,12 @@ namespace ManagedFramework
 
 		public unsafe override PropertyFlags_e GetComponentPropertyFlags(ShapeComponent component, DynamicProperty prop)
 		{
-			return ConversionUtils.GetPropertyFlags(prop, (VTypedObject*)(IVObjectComponent*)((void*)component.NativePtr));
+			return ConversionUtils.GetPropertyFlags(prop, (VTypedObject*)component.NativePtr);
 		}
 
 		public unsafe override void GetComponentStandardValues(ShapeComponent component, string key, System.Collections.Specialized.StringCollection list)
 		{
-			ConversionUtils.RetrieveStandardValues((VisTypedEngineObject_cl*)((void*)component.NativePtr), key, list);
+			ConversionUtils.RetrieveStandardValues((VisTypedEngineObject_cl*)component.NativePtr, key, list);
 		}
 
 		/// <summary>
@@ -78,7 +71,7 @@ namespace ManagedFramework
 		/// </summary>
 		public unsafe void SetNativeComponentProperty(ShapeComponent component, DynamicProperty prop)
 		{
-			VisTypedEngineObject_cl* pNative = (VisTypedEngineObject_cl*)((void*)component.NativePtr);
+			VisTypedEngineObject_cl* pNative = (VisTypedEngineObject_cl*)component.NativePtr;
 			if (object.ReferenceEquals(prop, null))
 				ConversionUtils.SetObjectVariables(pNative, component);
 			else

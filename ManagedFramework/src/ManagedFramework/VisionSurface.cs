@@ -41,18 +41,7 @@ namespace ManagedFramework
 
 		public override unsafe void SetDoubleSided([MarshalAs(UnmanagedType.U1)]bool bDoubleSided)
 		{
-			int value;
-			if (!bDoubleSided)
-			{
-				value = 0;
-			}
-			else
-			{
-				value = 1;
-			}
-			int flag;
-			flag = value;
-			*(sbyte*)((nint)m_pSurface + 89) = (sbyte)flag;
+			*(sbyte*)((nint)m_pSurface + 89) = (sbyte)(bDoubleSided ? 1 : 0);
 		}
 
 		public override unsafe void SetParallaxBias(float fVal)
@@ -76,9 +65,9 @@ namespace ManagedFramework
 			color = (int)CSharpFramework.VisionColors.Get(ambient);
 			colorRef = (VColorRef*)((nint)m_pSurface + 92);
 			*(sbyte*)((nint)colorRef + 2) = (sbyte)color;
-			*(sbyte*)((nint)colorRef + 1) = (sbyte)((int)color >> 8);
-			*(sbyte*)colorRef = (sbyte)((int)color >> 16);
-			*(sbyte*)((nint)colorRef + 3) = (sbyte)((int)color >> 24);
+			*(sbyte*)((nint)colorRef + 1) = (sbyte)(color >> 8);
+			*(sbyte*)colorRef = (sbyte)(color >> 16);
+			*(sbyte*)((nint)colorRef + 3) = (sbyte)(color >> 24);
 		}
 
 		public override unsafe void SetAlphaTestThreshold(float fVal)
@@ -126,7 +115,7 @@ namespace ManagedFramework
 		/// </summary>
 		public override unsafe nint GetNativeSurfacePointer()
 		{
-			return (IntPtr)((void*)m_pSurface);
+			return (nint)m_pSurface;
 		}
 
 		public override unsafe ISurface.SHADERMODE GetShaderMode()
