@@ -104,8 +104,7 @@ namespace PhysXManaged
 		// --------------------------------------------------------------------------------------
 		public unsafe override IntPtr GetNativeObject()
 		{
-			IntPtr fullHandle = new IntPtr(m_pJoint);
-			return fullHandle;
+			return new IntPtr(m_pJoint);
 		}
 
 		public override void SetVisible(bool bStatus)
@@ -250,11 +249,11 @@ namespace PhysXManaged
 		public bool RemoveActor(long iActorId)
 		{
 			// exit if no actors are present
-			if (ReferenceEquals(m_pFirstActorSetup, null) && ReferenceEquals(m_pSecondActorSetup, null))
+			if (m_pFirstActorSetup == null && m_pSecondActorSetup == null)
 				return false;
 
 			// find correct actor to remove
-			if (ReferenceEquals(m_pFirstActorSetup, (ActorDescription)null) == false && m_pFirstActorSetup.GetId() == iActorId)
+			if (m_pFirstActorSetup != null && m_pFirstActorSetup.GetId() == iActorId)
 			{
 				// dispose and clear to mark unused
 				m_pFirstActorSetup.Dispose();
@@ -262,7 +261,7 @@ namespace PhysXManaged
 				// stays.
 				m_pFirstActorSetup = null;
 			}
-			else if (ReferenceEquals(m_pSecondActorSetup, (ActorDescription)null) == false && m_pSecondActorSetup.GetId() == iActorId)
+			else if (m_pSecondActorSetup != null && m_pSecondActorSetup.GetId() == iActorId)
 			{
 				m_pSecondActorSetup.Dispose();
 				m_pSecondActorSetup = null;
@@ -297,8 +296,7 @@ namespace PhysXManaged
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool AreBothActorsDefined()
 		{
-			if (ReferenceEquals(m_pFirstActorSetup, (ActorDescription)null) == false 
-				&& ReferenceEquals(m_pSecondActorSetup, (ActorDescription)null) == false)
+			if (m_pFirstActorSetup != null && m_pSecondActorSetup != null)
 				return true;
 
 			return false;
@@ -320,7 +318,7 @@ namespace PhysXManaged
 				JointStateBase jointState = m_pJointState;
 				if (jointState != null)
 				{
-					if (jointState.BreakableSettings.IsBreakable == true)
+					if (jointState.BreakableSettings.IsBreakable)
 					{
 						Module1.SetJointBreakable(pJoint, true, jointState.BreakableSettings.MaxForce, jointState.BreakableSettings.MaxTorque);
 					}

@@ -66,8 +66,7 @@ namespace PhysXManaged
 			m_fMaxForce = *((float*)((byte*)nativeDesc + 4));
 			// Only an exact native value of 1 counts as free spin; any other non-zero value reads
 			// as false.
-			byte bFreeSpin = (byte)((*((int*)((byte*)nativeDesc + 8)) == 1) ? 1 : 0);
-			m_bFreeSpin = bFreeSpin != 0;
+			m_bFreeSpin = *((int*)((byte*)nativeDesc + 8)) == 1;
 		}
 
 		public unsafe void ManagedToNative(NxMotorDesc* nativeDesc)
@@ -75,8 +74,7 @@ namespace PhysXManaged
 			*((float*)nativeDesc) = m_fVelTarget;
 			*((float*)((byte*)nativeDesc + 4)) = m_fMaxForce;
 			// Written back as the int 0 or 1, matching how NativeToManaged reads it.
-			int bFreeSpin = (m_bFreeSpin == true ? 1 : 0);
-			*((int*)((byte*)nativeDesc + 8)) = bFreeSpin;
+			*((int*)((byte*)nativeDesc + 8)) = m_bFreeSpin ? 1 : 0;
 		}
 
 		#region ISerializable Members
