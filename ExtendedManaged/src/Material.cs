@@ -10,11 +10,11 @@ namespace ExtendedManaged
         {
         }
         
-        public override bool SaveToFile(System.IO.FileStream amaterial)
+        public override bool SaveToFile(System.IO.FileStream file)
         {
 	        // Writes all of fname with no length prefix or terminator; the method always returns
 	        // true.
-	        amaterial.Write(this.fname,0,this.fname.Length);
+	        file.Write(this.fname,0,this.fname.Length);
 	        return true;
         }
     }

@@ -184,7 +184,7 @@ namespace ManagedBase
 
         protected bool m_bInitialized;
 
-        protected virtual void Dispose(bool i)
+        protected virtual void Dispose(bool disposing)
         {
         }
 
@@ -324,9 +324,9 @@ namespace ManagedBase
         #endregion
 
         #region IDispose
-        protected virtual void Dispose(bool i)
+        protected virtual void Dispose(bool disposing)
         {
-            if (i == true)
+            if (disposing)
             {
                 // Disposing deactivates and clears the active provider for the whole process,
                 // since the slot is static.

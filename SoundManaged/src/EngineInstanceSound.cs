@@ -89,9 +89,9 @@ namespace SoundManaged
         public unsafe override bool GetLocalBoundingBox(ref BoundingBox bbox)
         {
             // take fixed bounding box
-            float ff = EditorManager.Settings.GlobalUnitScaling * 5.0f;
-            float fStart = -ff;
-            bbox.Set(fStart, fStart, fStart, ff, ff, ff);
+            float fHalfSize = EditorManager.Settings.GlobalUnitScaling * 5.0f;
+            float fStart = -fHalfSize;
+            bbox.Set(fStart, fStart, fStart, fHalfSize, fHalfSize, fHalfSize);
             return true;
         }
 
