@@ -32,7 +32,7 @@ unsafe static partial class Module1
 	/// 16-28, four floats each including w.
 	/// </summary>
 	[SpecialName]
-	internal static VisBoundingBox_cl* aat(VisBoundingBox_cl* dest, VisBoundingBox_cl* source)
+	internal static VisBoundingBox_cl* CopyBoundingBox(VisBoundingBox_cl* dest, VisBoundingBox_cl* source)
 	{
 		*(float*)dest = *(float*)source;
 		*(float*)((nint)dest + 4) = *(float*)((nint)source + 4);
@@ -49,7 +49,7 @@ unsafe static partial class Module1
 	/// Zeroes only the first int of the target and returns the same pointer so calls can be
 	/// chained.
 	/// </summary>
-	internal static dn* afl(dn* target)
+	internal static dn* InitZeroed(dn* target)
 	{
 		*(int*)target = 0;
 		return target;
@@ -60,7 +60,7 @@ unsafe static partial class Module1
 	/// pointer is non-null and not that inline block. Count and pointer are then always reset, so
 	/// the array ends up empty over its inline storage.
 	/// </summary>
-	internal static void afo(dp* array)
+	internal static void ResetToInlineStorage(dp* array)
 	{
 		uint data;
 		dp* inlineData;
@@ -79,7 +79,7 @@ unsafe static partial class Module1
 	/// Inclusive containment test against min (offsets 0-8) and max (offsets 16-24). A point lying
 	/// exactly on a face counts as inside. Returns 1 or 0.
 	/// </summary>
-	internal static int afp(VisBoundingBox_cl* box, VisVector_cl* pos)
+	internal static int BoxContainsPoint(VisBoundingBox_cl* box, VisVector_cl* pos)
 	{
 		int result;
 		if (*(float*)pos >= *(float*)box && *(float*)((nint)pos + 4) >= *(float*)((nint)box + 4) && *(float*)((nint)pos + 8) >= *(float*)((nint)box + 8) && *(float*)pos <= *(float*)((nint)box + 16) && *(float*)((nint)pos + 4) <= *(float*)((nint)box + 20) && *(float*)((nint)pos + 8) <= *(float*)((nint)box + 24))
@@ -95,12 +95,12 @@ unsafe static partial class Module1
 
 	/// <summary>
 	/// The box counts as contained only when both its min corner and its max corner (offset 16,
-	/// checked through afp) lie inside, bounds inclusive.
+	/// checked through BoxContainsPoint) lie inside, bounds inclusive.
 	/// </summary>
-	internal static int afq(VisBoundingBox_cl* box, VisBoundingBox_cl* bbox)
+	internal static int BoxContainsBox(VisBoundingBox_cl* box, VisBoundingBox_cl* bbox)
 	{
 		int result;
-		if (*(float*)bbox >= *(float*)box && *(float*)((nint)bbox + 4) >= *(float*)((nint)box + 4) && *(float*)((nint)bbox + 8) >= *(float*)((nint)box + 8) && *(float*)bbox <= *(float*)((nint)box + 16) && *(float*)((nint)bbox + 4) <= *(float*)((nint)box + 20) && *(float*)((nint)bbox + 8) <= *(float*)((nint)box + 24) && afp(box, (VisVector_cl*)((nint)bbox + 16)) != 0)
+		if (*(float*)bbox >= *(float*)box && *(float*)((nint)bbox + 4) >= *(float*)((nint)box + 4) && *(float*)((nint)bbox + 8) >= *(float*)((nint)box + 8) && *(float*)bbox <= *(float*)((nint)box + 16) && *(float*)((nint)bbox + 4) <= *(float*)((nint)box + 20) && *(float*)((nint)bbox + 8) <= *(float*)((nint)box + 24) && BoxContainsPoint(box, (VisVector_cl*)((nint)bbox + 16)) != 0)
 		{
 			result = 1;
 		}
@@ -116,7 +116,7 @@ unsafe static partial class Module1
 	/// index 40 gives 16, then 32, then 64. Slots are 4 bytes wide, so the returned slot is base +
 	/// index * 4.
 	/// </summary>
-	internal static VisVisibilityZone_cl** afs(dg* array, uint index)
+	internal static VisVisibilityZone_cl** GetZoneSlot(dg* array, uint index)
 	{
 		uint newSize;
 		uint required;
@@ -147,7 +147,7 @@ unsafe static partial class Module1
 	/// Center is (min + max) * 0.5 per axis, with w set to 1. Example: min (0,2,4) and max (2,4,8)
 	/// give (1,3,6,1).
 	/// </summary>
-	internal static VisVector_cl* aft(VisBoundingBox_cl* box, VisVector_cl* center)
+	internal static VisVector_cl* GetBoxCenter(VisBoundingBox_cl* box, VisVector_cl* center)
 	{
 		float halfZ;
 		float halfY;
@@ -173,7 +173,7 @@ unsafe static partial class Module1
 	/// object. Otherwise the component is looked up by the link's CustomID in the collection at
 	/// offset 8.
 	/// </summary>
-	internal static IVObjectComponent* afw(ShapeLink pLink, VType* pReqType)
+	internal static IVObjectComponent* GetLinkedComponent(ShapeLink pLink, VType* pReqType)
 	{
 		VisObject3D_cl* nativeObject;
 		IEngineInstanceObject3D instance;
@@ -295,18 +295,18 @@ unsafe static partial class Module1
 
 	internal static void agm(LanguageSupport* support)
 	{
-		ahc((dw*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		SetHandleTarget((dw*)support, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		agd();
 	}
 
 	[DebuggerStepThrough]
 	internal static void agq(LanguageSupport* support)
 	{
-		ahc((dw*)support, "The C++ module failed to load during registration for the unload events.\n");
-		aup(new EventHandler(agv));
+		SetHandleTarget((dw*)support, "The C++ module failed to load during registration for the unload events.\n");
+		aup(new EventHandler(OnDomainUnload));
 	}
 
-	internal static void ags()
+	internal static void CallAppExitCallback()
 	{
 		_app_exit_callback();
 	}
@@ -331,7 +331,7 @@ unsafe static partial class Module1
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[PrePrepareMethod]
-	internal static void agv(object source, EventArgs arguments)
+	internal static void OnDomainUnload(object source, EventArgs arguments)
 	{
 		bool flag;
 		// Interlocked.Exchange on vz lets only the first caller run the exit callback. agu runs
@@ -349,14 +349,14 @@ unsafe static partial class Module1
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
-	internal static void agw(LanguageSupport* support, Exception innerException)
+	internal static void Cleanup(LanguageSupport* support, Exception innerException)
 	{
 		bool flag;
 
 		try
 		{
 			flag = Interlocked.Decrement(ref wu) == 0;
-			ags();
+			CallAppExitCallback();
 			if (flag)
 			{
 				agu();
@@ -374,7 +374,7 @@ unsafe static partial class Module1
 
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[DebuggerStepThrough]
-	internal static void agx(LanguageSupport* support)
+	internal static void Initialize(LanguageSupport* support)
 	{
 		bool flag;
 
@@ -384,7 +384,7 @@ unsafe static partial class Module1
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			ahc((dw*)support, "The C++ module failed to load.\n");
+			SetHandleTarget((dw*)support, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try { }
 			finally
@@ -398,39 +398,39 @@ unsafe static partial class Module1
 		{
 			if (flag)
 			{
-				agw(support, ex);
+				Cleanup(support, ex);
 			}
 			// The stored message text is passed along with the caught exception. The non-exception
 			// catch passes null.
-			aum(ahd((dw*)support), ex);
+			aum(GetHandleTarget((dw*)support), ex);
 		}
 		catch
 		{
 			if (flag)
 			{
-				agw(support, null);
+				Cleanup(support, null);
 			}
-			aum(ahd((dw*)support), (Exception)null);
+			aum(GetHandleTarget((dw*)support), (Exception)null);
 		}
 	}
 
-	internal static LanguageSupport* agy(LanguageSupport* support)
+	internal static LanguageSupport* ConstructLanguageSupport(LanguageSupport* support)
 	{
-		aha((dw*)support);
+		AllocHandleSlot((dw*)support);
 		return support;
 	}
 
-	internal static void agz(LanguageSupport* support)
+	internal static void DestroyLanguageSupport(LanguageSupport* support)
 	{
-		ahb((dw*)support);
+		FreeHandleSlot((dw*)support);
 	}
 
 	/// <summary>
-	/// Allocates a GCHandle with no target and stores it in a 4-byte slot. ahc later sets the
-	/// message text as the target, and ahb frees it.
+	/// Allocates a GCHandle with no target and stores it in a 4-byte slot. SetHandleTarget later
+	/// sets the message text as the target, and FreeHandleSlot frees it.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static dw* aha(dw* handleSlot)
+	internal static dw* AllocHandleSlot(dw* handleSlot)
 	{
 		IntPtr handle;
 		handle = (IntPtr)GCHandle.Alloc(null);
@@ -442,7 +442,7 @@ unsafe static partial class Module1
 	/// Frees the handle and zeroes the slot, so the same slot must not be freed twice.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static void ahb(dw* handleSlot)
+	internal static void FreeHandleSlot(dw* handleSlot)
 	{
 		GCHandle handle;
 		handle = (GCHandle)new IntPtr(*(int*)handleSlot);
@@ -451,7 +451,7 @@ unsafe static partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal static dw* ahc(dw* handleSlot, string text)
+	internal static dw* SetHandleTarget(dw* handleSlot, string text)
 	{
 		GCHandle handle;
 		handle = (GCHandle)new IntPtr(*(int*)handleSlot);
@@ -459,7 +459,7 @@ unsafe static partial class Module1
 		return handleSlot;
 	}
 
-	internal static string ahd(dw* handleSlot)
+	internal static string GetHandleTarget(dw* handleSlot)
 	{
 		GCHandle handle;
 		handle = (GCHandle)new IntPtr(*(int*)handleSlot);
@@ -467,7 +467,7 @@ unsafe static partial class Module1
 	}
 
 	[DebuggerStepThrough]
-	internal static ValueType ahf()
+	internal static ValueType GetLockHandle()
 	{
 		if (xe != null)
 		{
@@ -478,7 +478,7 @@ unsafe static partial class Module1
 
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool ahj()
+	internal static bool IsLockInitialized()
 	{
 		int result;
 		if (ahh() == null)
@@ -494,12 +494,12 @@ unsafe static partial class Module1
 
 	/// <summary>
 	/// Reference-counted setup. The lock object is created only on the first call, when none exists
-	/// yet. aho releases it when the count returns to zero.
+	/// yet. ReleaseLockReference releases it when the count returns to zero.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static void ahk()
+	internal static void AddLockReference()
 	{
-		if (!ahj())
+		if (!IsLockInitialized())
 		{
 			object lockObject = new object();
 			xe = null;
@@ -511,11 +511,11 @@ unsafe static partial class Module1
 
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool ahl()
+	internal static bool EnterLock()
 	{
 		bool entered;
 		entered = false;
-		if (ahj())
+		if (IsLockInitialized())
 		{
 			Monitor.Enter(ahh());
 			entered = true;
@@ -525,11 +525,11 @@ unsafe static partial class Module1
 
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool ahm()
+	internal static bool ExitLock()
 	{
 		bool exited;
 		exited = false;
-		if (ahj())
+		if (IsLockInitialized())
 		{
 			Monitor.Exit(ahh());
 			exited = true;
@@ -539,14 +539,14 @@ unsafe static partial class Module1
 
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool ahn()
+	internal static bool InitializeLock()
 	{
-		ahk();
-		return ahj();
+		AddLockReference();
+		return IsLockInitialized();
 	}
 
 	[DebuggerStepThrough]
-	internal static void aho()
+	internal static void ReleaseLockReference()
 	{
 		xf = xf - 1;
 		if (xf == 0)
@@ -563,7 +563,7 @@ unsafe static partial class Module1
 
 		expected = true;
 		result = 0;
-		if (ahn() == expected)
+		if (InitializeLock() == expected)
 		{
 			IntPtr memory;
 			void* encoded;
@@ -586,7 +586,7 @@ unsafe static partial class Module1
 		bool expected;
 		
 		expected = true;
-		if (ahn() == expected)
+		if (InitializeLock() == expected)
 		{
 			IntPtr memory;
 			void* encoded;
@@ -597,24 +597,24 @@ unsafe static partial class Module1
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32u;
 		}
-		// Unlike _initatexit_m, this returns 1 even when ahn fails.
+		// Unlike _initatexit_m, this returns 1 even when InitializeLock fails.
 		return 1;
 	}
 
 	[DebuggerStepThrough]
-	internal static ModuleHandle ahp()
+	internal static ModuleHandle GetModuleHandle()
 	{
 		return typeof(ThisModule).Module.ModuleHandle;
 	}
 
 	[DebuggerStepThrough]
-	internal static delegate*<void*> ahq(delegate*<void*> methodToken)
+	internal static delegate*<void*> ResolveMethod(delegate*<void*> methodToken)
 	{
 		IntPtr functionPointer;
 		RuntimeMethodHandle methodHandle;
 		ModuleHandle moduleHandle;
 
-		moduleHandle = ahp();
+		moduleHandle = GetModuleHandle();
 		// The pointer value is treated as a metadata token in this module and resolved to a
 		// callable function pointer.
 		methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
