@@ -40,8 +40,7 @@ namespace ParticleManaged
 
 			// Any previous native instance was released above, so m_pFX holds only one reference
 			// at a time.
-			VisParticleEffectFile_cl *pNewFX = VisParticleEffectFile_cl.Create(VisParticleManager_cl.GlobalManager());
-			m_pFX = pNewFX; 
+			m_pFX = VisParticleEffectFile_cl.Create(VisParticleManager_cl.GlobalManager());
 			// The template takes its own reference, which Dispose and the next InitNew release.
 			m_pFX->AddRef();
 			// A newly created effect starts out unmodified.
@@ -60,10 +59,8 @@ namespace ParticleManaged
 			if (bToNative)
 			{
 				// managed to native
-				float a = p.Average;
-				float v = p.Variation;
-				q->m_fAverage = a;
-				q->m_fVariation= v;
+				q->m_fAverage = p.Average;
+				q->m_fVariation = p.Variation;
 			} else
 			{
 				// native to managed
